@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class meshpos : MonoBehaviour
+{
+	public int x;
+	public int y;
+}

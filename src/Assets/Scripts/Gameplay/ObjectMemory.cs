@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ObjectMemory : MonoBehaviour
+{
+	public Transform obj;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OpenURL : MonoBehaviour
+{
+	public string webpage;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LoadLevel : MonoBehaviour {
+
+	public void LoadLvl () {
+		
+		SceneManager.LoadScene (0);
+
+	}
+}

@@ -1,0 +1,65 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class TeleBox : MonoBehaviour
+{
+    public int x;
+    public int y;
+    public Transform target;
+    public Vector2 grav;
+    public Vector2 mov;
+    public Vector2 face;
+    private TeleBox tar;
+    private Color c;
+
+    private Tiler tiler;
+
+    private Collider2D bigcol;
+
+    Color[] clr = { Color.red, Color.green, Color.blue, Color.cyan, Color.magenta, Color.yellow };
+
+    // Use this for initialization
+    void Start()
+    {
+        c = clr [Random.Range(0, 5)];
+
+        if (target)
+            tar = target.gameObject.GetComponent<TeleBox> ();
+
+        tiler = GameObject.Find ("Tiler").GetComponent<Tiler>();
+
+        bigcol = transform.Find("forward").GetComponent<Collider2D>();
+        bigcol.enabled = tiler.isEditorMode;
+    }
+        
+    // Update is called once per frame
+    void Update()
+    {
+    }
+
+    void OnTriggerEnter2D(Collider2D c)
+    {
+        if (c.CompareTag("Player") && target && !tiler.isEditorMode)
+        {
+            bool is_mov_equal = target.GetComponent<TeleBox>().mov.x == mov.x;
+            bool is_coord_equal = target.GetComponent<TeleBox>().mov.y == mov.y;
+
+			bool is_grav_equal = ((grav.y == tar.grav.y || grav.y == tar.grav.x ) && grav.y != 0)
+                        || ((grav.x == tar.grav.x || grav.x == tar.grav.y ) && grav.x != 0);
+
+            bool is_face_equal;
+
+			is_face_equal = ((face.x == tar.face.x || face.x == tar.face.y ) && face.x != 0)
+                        || ((face.y == tar.face.y || face.y == tar.face.x ) && face.y != 0);
+
+            bool is_gravity_equal = is_face_equal == is_grav_equal;
+
+			c.GetComponent<PlayerControl>().DoTeleport(target, tar.grav, tar.mov, is_mov_equal, is_coord_equal, is_gravity_equal);
+            c.GetComponent<PlayerControl>().ForceAdd(tar.face);
+        }
+        else if (c.CompareTag("Environement"))
+        {
+            c.transform.position = new Vector3(target.position.x, target.position.y, c.transform.position.z);
+        }
+    }
+}
