@@ -143,6 +143,7 @@ public class Tiler : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		isEditorMode = Stats.isEditorMode;
 		Stats.set_sound = PlayerPrefsPlus.GetBool("set_sound");
 		Stats.set_music = PlayerPrefsPlus.GetBool("set_music");
 
@@ -620,6 +621,7 @@ public class Tiler : MonoBehaviour
 							}
 						}
 					}
+					if (m.CompareTag ("Coin")) {coinsOnLevel++;}
 					mesh[x, y] = m;
 				}
 			}

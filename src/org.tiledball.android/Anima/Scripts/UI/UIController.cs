@@ -556,7 +556,7 @@ public class UIController : MonoBehaviour
                 Stats.difficulty++;
             }
 
-            if ((Stats.difficulty == 2) && (Tiler.instance.levels_hard.Length <= Stats.nextLevel))
+            if ((Stats.difficulty == 2) && (Tiler.instance.levels_hard.Length < Stats.nextLevel))
             {
                 SceneManager.LoadScene("complete");
                 return;
