@@ -81,7 +81,7 @@ public static class Game {
 			}
 			break;
 		default:
-			GameObject target = Find (w [0]);
+			GameObject target = Find (w [0], rest.StartsWith ("SetActive"));
 			if (!target) {
 				break;
 			}
@@ -112,7 +112,7 @@ public static class Game {
 	}
 
 	/// <summary>An active object by name or path end; "name=text": the one beside a Text that shows text; "[k]": the k-th.</summary>
-	public static GameObject Find (string spec) {
+	public static GameObject Find (string spec, bool inactiveToo = false) {
 		int k = 0;
 		Match m = Regex.Match (spec, @"^(.*)\[(\d+)\]$");
 		if (m.Success) {
@@ -122,7 +122,7 @@ public static class Game {
 		string[] parts = spec.Split ('=', 2);
 		List<GameObject> found = new List<GameObject> ();
 		foreach (GameObject g in Engine.Objects) {
-			if (g.activeInHierarchy && ("/" + Path (g)).EndsWith ("/" + parts [0]) && (parts.Length == 1 || Shows (g.transform.parent ?? g.transform, parts [1]))) {
+			if ((inactiveToo || g.activeInHierarchy) && ("/" + Path (g)).EndsWith ("/" + parts [0]) && (parts.Length == 1 || Shows (g.transform.parent ?? g.transform, parts [1]))) {
 				found.Add (g);
 			}
 		}

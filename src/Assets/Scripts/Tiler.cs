@@ -1198,7 +1198,7 @@ public class Tiler : MonoBehaviour
 		}
 		lns[parsed.GetLength(0) + 1+bounds.GetLength(0)] = uic.bg_id + "b"; //background id
 		CompressText (lns, FILES_LOCAL + "/" + filename.text + ".lvl");
-		uic.Tst(true);
+		uic.Tst(false);
 	}
 	/// <summary>
 	/// Сохранить текст файла
@@ -1228,7 +1228,7 @@ public class Tiler : MonoBehaviour
 		lns[parsed.GetLength(0) + 1+bounds.GetLength(0)] = uic.bg_id + "b"; //background id
 		CompressText (lns, FILES_LOCAL + "/" + filename.text + ".lvl");
 		File.WriteAllLines(FILES_LOCAL + "/" + filename.text + ".txt",lns);
-		uic.Tst(true);
+		uic.Tst(false);
 	}
 	/// <summary>
 	/// Поворот для будущих блоков (при установке)
