@@ -77,7 +77,7 @@ public static class Scenes {
 	static GameObject Ball (string name, Transform parent) {
 		GameObject ball = Make (name, parent, typeof (SpriteRenderer), typeof (Rigidbody2D), typeof (Collider2D), typeof (PlayerControl));
 		ball.tag = "Player";
-		ball.layer = 10;
+		ball.layer = 12;
 		ball.GetComponent<SpriteRenderer> ().sprite = Named<Sprite> ("ball");
 		PlayerControl pc = ball.GetComponent<PlayerControl> ();
 		pc.forceTeleport = 200;
