@@ -14,7 +14,9 @@ static class Play {
 		if (Directory.Exists ("sdcard")) {
 			Directory.Delete ("sdcard", true);
 		}
+		Directory.Delete (Application.temporaryCachePath, true);
 		Stats.difficulty = 0;
+		Physics2D.gravity = new Vector2 (0, -9.81f);
 		Engine.errors.Clear ();
 		Game.Boot ();
 	}

@@ -689,6 +689,7 @@ public class Tiler : MonoBehaviour
 	public void Clear()
 	{
 		level = defLevel;
+		filename.text = "_";
 		Parse();
 		Reload (false);
 	}
