@@ -737,11 +737,11 @@ public class Tiler : MonoBehaviour
 					levelname = filename.text;
 			}
 		}
-		string validLevelName = string.Empty;
-		for (int i = 0; i < levelname.Length; i++) {
-			if (levelname [i] != '.') {
-				validLevelName = validLevelName + levelname [i];
-				if (levelname [i] == '/' || levelname [i] == '\\') {
+		string validLevelName = string.Empty, fullLevelName = levelname;
+		for (int i = 0; i < fullLevelName.Length; i++) {
+			if (fullLevelName [i] != '.') {
+				validLevelName = validLevelName + fullLevelName [i];
+				if (fullLevelName [i] == '/' || fullLevelName [i] == '\\') {
 					validLevelName = string.Empty;
 				}
 			} else {
