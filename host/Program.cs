@@ -62,10 +62,11 @@ public static class Game {
 			}
 			break;
 		case "touch":
+		case "stay":
 		case "leave":
 			GameObject a = Find (args [0]), b = Find (args [1]);
 			if (a && b) {
-				Engine.Contact (a, b, w [0] == "touch" ? "Enter" : "Exit");
+				Engine.Contact (a, b, w [0] == "touch" ? "Enter" : w [0] == "stay" ? "Stay" : "Exit");
 			}
 			break;
 		case "click":

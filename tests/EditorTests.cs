@@ -67,8 +67,10 @@ public class EditorTests {
 		Play.Run ("Tiler Interact true", "Tiler Interact false");
 		Assert.True (Play.Get<Animator> ("block_5|3").GetBool ("secondary"));
 
-		Play.Run ("UIControl ChangeObj false");
+		Play.Run ("UIControl ChangeObj false", "ScrollUp set_Pressed true", "frames 5");
 		Assert.Equal ("brush", Play.Find ("BrushPreview").transform.GetChild (0).name);
+		Assert.Equal (1, Tiler.instance.brush1);
+		Assert.True (Play.Get<UnityEngine.UI.ScrollRect> ("Palette").verticalNormalizedPosition > 0);
 
 		Play.Run ("set InputX 5", "set InputY 4", "Tiler Reload false");
 		Assert.NotNull (GameObject.Find ("block_3|4"));

@@ -444,6 +444,8 @@ public class UIController : MonoBehaviour
 
         obj.SetParent(objPos);
         obj.position = Vector2.zero;
+        Tiler.instance.brush1 = opos;
+        Tiler.instance.UpdateCBrush();
     }
 
     public void Tst(bool isNet)
