@@ -50,8 +50,9 @@ public static class Game {
 			frames = int.Parse (rest);
 			break;
 		case "show":
+			Engine.Frame ();
 			Console.Write (View ());
-			break;
+			return;
 		case "press":
 			Input.PressButton (rest);
 			break;
