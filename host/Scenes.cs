@@ -70,7 +70,6 @@ public static class Scenes {
 
 	public static void Complete () {
 		Make ("Complete", null, typeof (LoadLevel));
-		Label ("TextComplete", null, "All levels complete!");
 	}
 
 	/// <summary>The ball with its Sphere, GroundChecker and three skins (menu ball and level tile).</summary>

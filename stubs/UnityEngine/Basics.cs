@@ -31,10 +31,6 @@ namespace UnityEngine {
 		public static Vector2 operator / (Vector2 a, float d) { return new Vector2 (a.x / d, a.y / d); }
 		public static bool operator == (Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator != (Vector2 a, Vector2 b) { return !(a == b); }
-
-		public override string ToString () {
-			return string.Format (CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", x, y);
-		}
 	}
 
 	public struct Vector3 {
@@ -56,10 +52,6 @@ namespace UnityEngine {
 		public static Vector3 operator * (Vector3 a, float d) { return new Vector3 (a.x * d, a.y * d, a.z * d); }
 		public static bool operator == (Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
 		public static bool operator != (Vector3 a, Vector3 b) { return !(a == b); }
-
-		public override string ToString () {
-			return string.Format (CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", x, y, z);
-		}
 	}
 
 	public struct Color {

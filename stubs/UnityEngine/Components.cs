@@ -148,7 +148,7 @@ namespace UnityEngine {
 		public Color color = Color.white;
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, MiddleCenter }
+	public enum TextAnchor { UpperLeft }
 
 	public class GUIStyleState {
 		public Color textColor;

@@ -35,10 +35,6 @@ namespace UnityEngine {
 			return !(a == b);
 		}
 
-		public override string ToString () {
-			return name;
-		}
-
 		public static T Instantiate<T> (T original) where T : Object {
 			return Engine.Clone (original, null);
 		}
