@@ -43,6 +43,7 @@ public static class Game {
 		string rest = w.Length > 1 ? w [1] : "";
 		string[] args = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 		int frames = 1;
+		string scene = SceneManager.current;
 		switch (w [0]) {
 		case "":
 			return;
@@ -96,6 +97,9 @@ public static class Game {
 			break;
 		}
 		for (int i = 0; i < frames; i++) {
+			Engine.Frame ();
+		}
+		if (scene != SceneManager.current) {
 			Engine.Frame ();
 		}
 	}
