@@ -17,6 +17,7 @@ public class MenuTests {
 		Assert.True (Play.Get<AudioSource> ("Music").isPlaying);
 		Assert.False (Play.Get<Toggle> ("ToggleMusic").isOn);
 		Assert.Equal (1f, Play.Get<Slider> ("SliderVolume").value);
+		Assert.Equal ("0", Play.Text ("TextCoins"));
 		Assert.Empty (Engine.errors);
 	}
 

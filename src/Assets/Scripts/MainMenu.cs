@@ -167,6 +167,7 @@ public class MainMenu : MonoBehaviour {
 
 		Stats.openfile = "_";
 		Stats.nextLevel = 0;
+		UpdCoins ();
 
 		if (isEditOnly) {
 			for (int i = 0; i < offEditOnly.Length; i++) {
