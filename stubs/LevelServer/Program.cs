@@ -1,4 +1,4 @@
-// Stand-in for the game's levels server (not rebuilt): serves a folder of levels on 127.0.0.1.
+// Stand-in for the game's levels server (not rebuilt): serves a folder of levels over HTTP, reached by the game as its http_proxy.
 using System;
 using System.IO;
 using System.Linq;
@@ -12,7 +12,7 @@ public static class LevelServer {
 		int port = int.Parse (args[0]);
 		string folder = args[1];
 		Start (port, folder);
-		Console.WriteLine ("levels server on 127.0.0.1:" + port + ", folder " + folder);
+		Console.WriteLine ("levels server on port " + port + ", folder " + folder);
 		Thread.Sleep (Timeout.Infinite);
 	}
 
