@@ -2,6 +2,7 @@
 // would wire them (no scene files; art and sounds are blank placeholders with a name only).
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,11 +20,7 @@ public static class Scenes {
 	}
 
 	static GameObject UI (string name, Transform parent, params Type[] types) {
-		GameObject g = Make (name, parent, typeof (RectTransform));
-		foreach (Type t in types) {
-			g.AddComponent (t);
-		}
-		return g;
+		return Make (name, parent, types.Prepend (typeof (RectTransform)).ToArray ());
 	}
 
 	static GameObject Hidden (GameObject g) {
@@ -206,10 +203,7 @@ public static class Scenes {
 
 	/// <summary>A palette tile: tag, layer, sprite, collider and its scripts.</summary>
 	static GameObject Tile (string name, string tag, bool trigger, params Type[] types) {
-		GameObject g = Make (name, prefabs, typeof (SpriteRenderer), typeof (Collider2D));
-		foreach (Type t in types) {
-			g.AddComponent (t);
-		}
+		GameObject g = Make (name, prefabs, types.Prepend (typeof (Collider2D)).Prepend (typeof (SpriteRenderer)).ToArray ());
 		g.tag = tag;
 		g.GetComponent<SpriteRenderer> ().sprite = Named<Sprite> (name);
 		g.GetComponent<Collider2D> ().isTrigger = trigger;
@@ -217,10 +211,7 @@ public static class Scenes {
 	}
 
 	static GameObject Child (string name, GameObject parent, string tag, params Type[] types) {
-		GameObject g = Make (name, parent.transform, typeof (Collider2D));
-		foreach (Type t in types) {
-			g.AddComponent (t);
-		}
+		GameObject g = Make (name, parent.transform, types.Prepend (typeof (Collider2D)).ToArray ());
 		g.tag = tag;
 		g.GetComponent<Collider2D> ().isTrigger = true;
 		return g;
