@@ -110,6 +110,10 @@ public class MenuTests {
 		Play.Run ("MainMenu LoadGame 1", "frames 2", "UIControl ShieldUpd");
 		Assert.Equal (20, Stats.GetCoins ());
 		Assert.True (Play.Shown ("_buffShieldDonate"));
+		Play.Run ("UIControl BuffShieldOn", "click Ads");
+		Assert.Equal ("You have: 30", Play.Text ("TextCoinsNow"));
+		Assert.True (Play.Shown ("QuestionPanel/Yes"));
+		Play.Run ("click No");
 		Play.Run ("touch block_2|1 block_3|3");
 		Assert.Equal (0, Play.Ball.deaths);
 		Play.Run ("touch block_2|1 block_3|3");

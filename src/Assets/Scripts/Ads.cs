@@ -46,7 +46,11 @@ public static class Ads {
 	static void AddCoins () {
 		Stats.AddCoins (REWARD_COINS);
 		if (onRewardAdded != null) {
-			onRewardAdded ();
+			foreach (Action handler in onRewardAdded.GetInvocationList ()) {
+				if (!(handler.Target is UnityEngine.Object panel) || panel) {
+					handler ();
+				}
+			}
 		}
 	}
 
