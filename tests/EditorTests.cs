@@ -52,6 +52,7 @@ public class EditorTests {
 		Place (4, 7);
 		Assert.Equal (90f, Play.Find ("block_4|5").transform.localEulerAngles.z);
 		Place (4, 5);
+		Place (4, 5);
 		Place (4, 7);
 		Assert.Same (Play.Find ("block_4|7").transform, Play.Get<TeleBox> ("block_4|5").target);
 
@@ -67,9 +68,14 @@ public class EditorTests {
 		Play.Run ("Tiler Interact true", "Tiler Interact false");
 		Assert.True (Play.Get<Animator> ("block_5|3").GetBool ("secondary"));
 
-		Play.Run ("UIControl ChangeObj false", "ScrollUp set_Pressed true", "frames 5");
+		Play.Run ("BoxButton(Clone) BoxSet 2");
+		Place (3, 0);
+		Play.Run ("UIControl ChangeObj false", "UIControl ChangeObj false", "ScrollUp set_Pressed true", "frames 5");
 		Assert.Equal ("brush", Play.Find ("BrushPreview").transform.GetChild (0).name);
-		Assert.Equal (1, Tiler.instance.brush1);
+		Assert.Equal (2, Tiler.instance.brush1);
+		Place (3, 2);
+		Assert.Equal ("Null", Tag (3, 0));
+		Assert.Equal ("Player", Tag (3, 2));
 		Assert.True (Play.Get<UnityEngine.UI.ScrollRect> ("Palette").verticalNormalizedPosition > 0);
 
 		Play.Run ("set InputX 5", "set InputY 4", "Tiler Reload false");
@@ -90,24 +96,24 @@ public class EditorTests {
 		Place (0, 1);
 		Place (0, 3);
 		Play.Run ("BoxButton(Clone) BoxSet 7");
-		Place (2, 1);
+		Place (0, 0);
 		Play.Run ("BoxButton(Clone) BoxSet 8", "Tiler Rotate false");
 		Place (2, 3);
-		Place (2, 1);
+		Place (0, 0);
 		Place (2, 3);
 		Play.Run ("mouse 3 -2 down", "frames 25", "mouse 3 -2 up", "Tiler Interact true", "BoxButton(Clone) BoxSet 2", "Tiler Rotate true");
 		Place (4, 0);
 		Play.Run ("UIControl SetBackgroundStep true", "set FileName first", "Tiler SaveText");
 		string[] text = File.ReadAllLines ("sdcard/TiledBall/local/first.txt");
-		Assert.Equal ("0r0a0|5r0a0|0r0a0|5r0a0|0r0a0|0r0a0|0r0a0|0r0a0|", text [0]);
-		Assert.Equal ("0r0a0|7r0a0|0r0a0|8r1a10|0r0a0|0r0a0|0r0a0|0r0a0|", text [2]);
-		Assert.Equal (new[] { "=====", "0.1.0.3.", "2.1.2.3.", "1b" }, text [6..10]);
+		Assert.Equal ("7r0a0|5r0a0|0r0a0|5r0a0|0r0a0|0r0a0|0r0a0|0r0a0|", text [0]);
+		Assert.Equal ("0r0a0|0r0a0|0r0a0|8r1a10|0r0a0|0r0a0|0r0a0|0r0a0|", text [2]);
+		Assert.Equal (new[] { "=====", "0.0.2.3.", "0.1.0.3.", "1b" }, text [6..10]);
 
 		Play.Run ("set FileName second", "Tiler SaveTo", "Tiler Clear", "UIControl SetBackgroundStep false");
 		Assert.Equal ("Null", Tag (0, 1));
 		Play.Run ("ButtonFileName=first SetNameButton");
 		Assert.Same (Play.Find ("block_0|3").transform, Play.Get<TeleBox> ("block_0|1").target);
-		Assert.Same (Play.Get<Animator> ("block_2|3"), Play.Get<ButtonGame> ("block_2|1").anim);
+		Assert.Same (Play.Get<Animator> ("block_2|3"), Play.Get<ButtonGame> ("block_0|0").anim);
 		Assert.True (Play.Get<Animator> ("block_2|3").GetBool ("on"));
 		Assert.Equal (90f, Play.Find ("block_2|3").transform.localEulerAngles.z);
 		Assert.Equal (1, Tiler.instance.uic.bg_id);

@@ -74,7 +74,7 @@ public class OnlineTests : IDisposable {
 		Assert.Equal (File.ReadAllBytes ("sdcard/TiledBall/local/shared.lvl"), File.ReadAllBytes (uploaded));
 
 		File.WriteAllBytes ("sdcard/TiledBall/local/big.lvl", new byte[102400]);
-		Play.Run ("UIControl Tst false", "ButtonShare=big SetSendFile", "frames 3", "ButtonSend SendFile", "ButtonOverwrite SendFileOverwrite", "frames 10");
+		Play.Run ("UIControl Tst false", "ButtonShare=big SetSendFile", "frames 3", "ButtonSend SendFile", "frames 10");
 		Assert.Equal ("Error!      File too big.", Play.Text ("PanelInfo/Text"));
 		Assert.False (File.Exists (folder + "/Upload/big.lvl@" + Environment.UserName + "_id"));
 

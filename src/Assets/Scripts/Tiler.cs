@@ -296,7 +296,7 @@ public class Tiler : MonoBehaviour
 								cros2.name = "cross_marker";
 							}
 						}
-						else if (box1 != null && box1 != box2)
+						else if (box1 != null && box1 != rot.gameObject.GetComponent<TeleBox>())
 						{
 							box2 = rot.gameObject.GetComponent<TeleBox>();
 							box1.target = box2.transform;
@@ -890,7 +890,7 @@ public class Tiler : MonoBehaviour
 						if (mesh[i, j].GetComponent<TeleBox>() && mesh[i, j].GetComponent<TeleBox>().target || mesh[i, j].GetComponent<ButtonGame>() && mesh[i, j].GetComponent<ButtonGame>().anim)
 						{
 							bool needtoadd = true;
-							for (int a = 0; a < ng_bounds.GetLength(0); a++)
+							for (int a = 0; a < count; a++)
 							{
 								if ((i == ng_bounds[a, 0] && j == ng_bounds[a, 1]) || (i == ng_bounds[a, 2] && j == ng_bounds[a, 3]))
 								{
@@ -1517,6 +1517,7 @@ public class Tiler : MonoBehaviour
 		string id = Social.localUser.id;
 		string uri = "http://levels.example/TBall/Levels";
 		uic.inet.SetActive(true);
+		isFileToSendExists = false;
 		yield return new WaitForSeconds(0.01f);
 		Regex reg = new Regex("<a href=\".*\"> (?<name>.*).lvl</a>"); 
 		for (int i = 0; i < 2; i++) {

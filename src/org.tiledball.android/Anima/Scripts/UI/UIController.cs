@@ -439,7 +439,9 @@ public class UIController : MonoBehaviour
             DestroyImmediate(objPos.GetChild(i).gameObject);
         }
 
+        PlayerControl ball = PlayerControl.instance;
         Transform obj = (Transform)Instantiate(objects[opos]);
+        PlayerControl.instance = ball;
         obj.gameObject.name = "brush";
 
         obj.SetParent(objPos);
