@@ -2,6 +2,8 @@
 // runs the frames and hands the typed clicks, touches and mouse input to the scripts (one command a line).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -17,6 +19,9 @@ public static class Game {
 		string line;
 		while (!Engine.quit && (line = Console.ReadLine ()) != null) {
 			Run (line);
+		}
+		if (!Engine.quit) {
+			Application.Quit ();
 		}
 	}
 
@@ -54,6 +59,12 @@ public static class Game {
 			Engine.Frame ();
 			Console.Write (View ());
 			return;
+		case "look":
+			GameObject seen = Find (rest, true);
+			if (seen) {
+				Console.WriteLine (Look (seen));
+			}
+			return;
 		case "press":
 			Input.PressButton (rest);
 			break;
@@ -73,8 +84,12 @@ public static class Game {
 			break;
 		case "click":
 			GameObject button = Find (rest);
-			if (button) {
-				button.GetComponent<Button> ().onClick.Invoke ();
+			if (button && button.GetComponent<Button> ().interactable) {
+				try {
+					button.GetComponent<Button> ().onClick.Invoke ();
+				} catch (Exception e) {
+					Engine.Error (e);
+				}
 			}
 			break;
 		case "set":
@@ -154,6 +169,70 @@ public static class Game {
 
 	static string Path (GameObject g) {
 		return g.transform.parent ? Path (g.transform.parent.gameObject) + "/" + g.name : g.name;
+	}
+
+	/// <summary>One line of what an object shows: place, motion, look, animator bools, widget state and sound.</summary>
+	public static string Look (GameObject g) {
+		List<string> s = new List<string> { Path (g) + ":" };
+		if (!g.activeInHierarchy) {
+			s.Add ("hidden");
+		}
+		s.Add ("position " + Pair (g.transform.position) + " rotation " + Num (g.transform.eulerAngles.z));
+		Rigidbody2D body = g.GetComponent<Rigidbody2D> ();
+		if (body) {
+			s.Add ("velocity " + Pair (body.velocity) + " spin " + Num (body.angularVelocity) + " gravity " + Pair (Physics2D.gravity));
+		}
+		SpriteRenderer sprite = g.GetComponent<SpriteRenderer> ();
+		Image image = g.GetComponent<Image> ();
+		if (sprite || image) {
+			Sprite shown = sprite ? sprite.sprite : image.sprite;
+			Color c = sprite ? sprite.color : image.color;
+			s.Add ("sprite " + (shown ? shown.name : "none") + " colour (" + Num (c.r) + ", " + Num (c.g) + ", " + Num (c.b) + ")");
+		} else if (g.GetComponent<Renderer> ()) {
+			Material m = g.GetComponent<Renderer> ().material;
+			s.Add ("material " + (m ? m.name : "none"));
+		}
+		Animator animator = g.GetComponent<Animator> ();
+		if (animator) {
+			foreach (KeyValuePair<string, bool> b in (Dictionary<string, bool>)typeof (Animator).GetField ("bools", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (animator)) {
+				s.Add (b.Key + " " + b.Value);
+			}
+		}
+		if (g.GetComponent<Toggle> ()) {
+			s.Add ("on " + g.GetComponent<Toggle> ().isOn);
+		}
+		if (g.GetComponent<Slider> ()) {
+			s.Add ("value " + Num (g.GetComponent<Slider> ().value));
+		}
+		if (g.GetComponent<Scrollbar> ()) {
+			s.Add ("value " + Num (g.GetComponent<Scrollbar> ().value));
+		}
+		if (g.GetComponent<ScrollRect> ()) {
+			s.Add ("scroll " + Num (g.GetComponent<ScrollRect> ().verticalNormalizedPosition));
+		}
+		if (g.GetComponent<InputField> ()) {
+			s.Add ("text " + g.GetComponent<InputField> ().text);
+		}
+		if (g.GetComponent<Button> ()) {
+			s.Add ("interactable " + g.GetComponent<Button> ().interactable);
+		}
+		AudioSource audio = g.GetComponent<AudioSource> ();
+		if (audio) {
+			s.Add ((audio.isPlaying ? "playing " + (audio.clip ? audio.clip.name : "none") : "stopped") + " volume " + Num (audio.volume));
+		}
+		if (g.GetComponent<CanvasScaler> ()) {
+			s.Add ("scale " + Num (g.GetComponent<CanvasScaler> ().scaleFactor));
+		}
+		return string.Join (" ", s);
+	}
+
+	static string Pair (Vector2 v) {
+		return "(" + Num (v.x) + ", " + Num (v.y) + ")";
+	}
+
+	/// <summary>Rounded to two decimals, without trailing zeros (and no "-0").</summary>
+	static string Num (float f) {
+		return (Math.Round (f, 2) + 0.0).ToString (CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>What the player sees: every active Text, then the GUI labels of the last frame.</summary>

@@ -121,6 +121,8 @@ public static class Scenes {
 		mm.tVsync = Make ("ToggleVsync", null, typeof (Toggle)).GetComponent<Toggle> ();
 		mm.volume = Make ("SliderVolume", null, typeof (Slider)).GetComponent<Slider> ();
 		mm.volume_music = Make ("SliderMusic", null, typeof (Slider)).GetComponent<Slider> ();
+		mm.volume.onValueChanged.AddListener (() => mm.ChangeVolume (false));
+		mm.volume_music.onValueChanged.AddListener (() => mm.ChangeVolume (true));
 		mm.bg1 = Make ("Background1", null, typeof (BGScrollMenu)).GetComponent<BGScrollMenu> ();
 		mm.bg2 = Make ("Background2", null, typeof (BGScrollMenu)).GetComponent<BGScrollMenu> ();
 		mm.bg2.transform.localPosition = new Vector3 (20, 0, 0);
@@ -158,6 +160,8 @@ public static class Scenes {
 			UI ("Image", b.transform, typeof (Image));
 			Label ("Text", b.transform, levels [i]);
 			b.GetComponent<ButtonDifficultyFader> ().difficulty = "openedlevels_" + levels [i].ToLower ();
+			int d = i;
+			b.GetComponent<Button> ().onClick.AddListener (() => mm.OpenLevelMenu (d));
 		}
 
 		GameObject ps = Hidden (UI ("PanelSkins", null));
@@ -210,6 +214,12 @@ public static class Scenes {
 		return g;
 	}
 
+	/// <summary>The trigger collider that stays on when Tiler turns the tile's first collider off in play.</summary>
+	static GameObject Touchable (GameObject tile) {
+		tile.AddComponent<Collider2D> ().isTrigger = true;
+		return tile;
+	}
+
 	static GameObject Child (string name, GameObject parent, string tag, params Type[] types) {
 		GameObject g = Make (name, parent.transform, types.Prepend (typeof (Collider2D)).ToArray ());
 		g.tag = tag;
@@ -230,36 +240,41 @@ public static class Scenes {
 		key.sound = Named<AudioClip> ("key");
 		key.sound_opendoor = Named<AudioClip> ("opendoor");
 
-		TeleBox box = Tile ("TeleBox", "Box", true, typeof (TeleBox)).GetComponent<TeleBox> ();
-		box.grav = new Vector2 (0, -1);
-		box.mov = new Vector2 (1, 0);
-		box.face = new Vector2 (1, 0);
-		Child ("forward", box.gameObject, "Untagged").GetComponent<Collider2D> ().size = Vector2.zero;
+		// Gravity down, then turned by 90, 180 and 270 degrees; the box moves and pushes a quarter turn on from its gravity.
+		Vector2[] down = { new Vector2 (0, -1), new Vector2 (1, 0), new Vector2 (0, 1), new Vector2 (-1, 0) };
+		Transform[] boxes = new Transform[4];
+		for (int i = 0; i < 4; i++) {
+			TeleBox box = Tile (i == 0 ? "TeleBox" : "TeleBox" + i * 90, "Box", true, typeof (TeleBox)).GetComponent<TeleBox> ();
+			box.grav = down [i];
+			box.mov = box.face = down [(i + 1) % 4];
+			Child ("forward", box.gameObject, "Untagged").GetComponent<Collider2D> ().size = Vector2.zero;
+			boxes [i] = box.transform;
+		}
 
 		GameObject end = Tile ("End", "End", true, typeof (Animator), typeof (ParticleSystem), typeof (endPortal));
 		Make ("ParticleKeys", end.transform, typeof (ParticleSystem)).GetComponent<ParticleSystem> ().loop = true;
 
-		GameObject button = Tile ("ButtonGame", "Button", true, typeof (Animator), typeof (meshpos), typeof (ObjectActivator), typeof (ButtonGame));
+		GameObject button = Touchable (Tile ("ButtonGame", "Button", true, typeof (Animator), typeof (meshpos), typeof (ObjectActivator), typeof (ButtonGame)));
 		ObjectActivator activator = button.GetComponent<ObjectActivator> ();
 		activator.spriteToColor = button.GetComponent<SpriteRenderer> ();
 		activator.colorOn = new Color32 (0, 255, 0, 255);
 		activator.colorOff = new Color32 (255, 0, 0, 255);
 
-		GameObject fan = Tile ("Fan", "Trigger", false, typeof (Animator), typeof (meshpos));
+		GameObject fan = Touchable (Tile ("Fan", "Trigger", false, typeof (Animator), typeof (meshpos)));
 		Fan f = Child ("Fan", fan, "Untagged", typeof (AudioSource), typeof (Fan)).GetComponent<Fan> ();
 		f.force = 20;
 		f.maxspeed = 10;
 
-		GameObject rotator = Tile ("Rotator", "TriggerDouble", false, typeof (Animator), typeof (meshpos), typeof (rotator));
+		GameObject rotator = Touchable (Tile ("Rotator", "TriggerDouble", false, typeof (Animator), typeof (meshpos), typeof (rotator)));
 		rotator.GetComponent<rotator> ().speed = 90;
 
-		GameObject saw = Tile ("Saw", "Trigger", false, typeof (Animator), typeof (meshpos), typeof (AudioSource), typeof (rotate));
+		GameObject saw = Touchable (Tile ("Saw", "Trigger", false, typeof (Animator), typeof (meshpos), typeof (AudioSource), typeof (rotate)));
 		saw.GetComponent<rotate> ().speed = 180;
 		saw.GetComponent<rotate> ().anim = saw.GetComponent<Animator> ();
 		saw.GetComponent<rotate> ().aud = saw.GetComponent<AudioSource> ();
 		Child ("Blade", saw, "Hazard");
 
-		Jumper jumper = Tile ("Jumper", "Jumper", true, typeof (Jumper)).GetComponent<Jumper> ();
+		Jumper jumper = Touchable (Tile ("Jumper", "Jumper", true, typeof (Jumper))).GetComponent<Jumper> ();
 		jumper.force = 500;
 		jumper.sound = Named<AudioClip> ("jump");
 
@@ -269,8 +284,8 @@ public static class Scenes {
 		rock.layer = 9;
 
 		return new[] { Tile ("Null", "Null", false).transform, ground.transform, ball.transform, Tile ("Coin", "Coin", true).transform, key.transform,
-			box.transform, end.transform, button.transform, fan.transform, rotator.transform, saw.transform, jumper.transform,
-			block.transform, rock.transform, Tile ("Hazard", "Hazard", true).transform };
+			boxes [0], end.transform, button.transform, fan.transform, rotator.transform, saw.transform, jumper.transform,
+			block.transform, rock.transform, Tile ("Hazard", "Hazard", true).transform, boxes [1], boxes [2], boxes [3] };
 	}
 
 	public static void Level () {
@@ -309,6 +324,10 @@ public static class Scenes {
 		uic._face_34_66 = Label ("Face", uic._panelEndBall.transform, ":|").gameObject;
 		uic._face_67_99 = Label ("Face", uic._panelEndBall.transform, ":)").gameObject;
 		uic._face_100 = Label ("Face", uic._panelEndBall.transform, ":D").gameObject;
+		UI ("ButtonNext", uic.panelEnd, typeof (Button)).GetComponent<Button> ().onClick.AddListener (() => {
+			uic.panelEnd.gameObject.SetActive (false);
+			uic.NextLevel ();
+		});
 		uic.colorTimeBetter = Color.green;
 		uic.colorTimeWorst = Color.red;
 

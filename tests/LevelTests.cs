@@ -62,7 +62,7 @@ public class LevelTests {
 		Play.Level (0, 1);
 		Play.Run ("touch block_2|1 block_2|6");
 		Assert.False (Play.Shown ("PanelEnd"));
-		Play.Run ("touch block_2|1 block_2|2", "touch block_2|1 block_2|4");
+		Play.Run ("touch block_2|1 block_2|2", "touch block_2|1 block_2|4", "touch block_2|1 block_2|4");
 		Assert.Equal ("1/1", Play.Text ("TextKeys"));
 		Assert.Equal ("1/2", Play.Text ("OnlyGame/TextCoins"));
 		Assert.Equal (1, Stats.GetCoins ());
@@ -91,8 +91,9 @@ public class LevelTests {
 		Play.Level (0, 2);
 		Play.Run ("touch block_2|1 block_2|6", "touch block_2|1 block_3|6");
 		Assert.Equal (1, PlayerPrefs.GetInt ("openedlevels_medium"));
-		Play.Run ("UIControl NextLevel", "frames 1");
+		Play.Run ("click ButtonNext", "frames 1");
 		Assert.Equal ("Medium 1", Tiler.instance.levelname);
+		Assert.False (Play.Shown ("PanelEnd"));
 		Play.Run ("touch block_2|1 block_2|6", "touch block_2|1 block_2|7");
 		Assert.Equal (1, PlayerPrefs.GetInt ("openedlevels_hard"));
 		Play.Run ("UIControl NextLevel", "frames 1");
@@ -114,7 +115,8 @@ public class LevelTests {
 		Play.Body.velocity = Vector2.zero;
 		Play.Run ("touch block_2|1 block_2|2");
 		Assert.Equal (new Vector2 (4, -2), (Vector2)Play.Ball.transform.position);
-		Assert.Equal (new Vector2 (4, 0), Play.Body.velocity);
+		Assert.Equal (new Vector2 (0, 4), Play.Body.velocity);
+		Assert.Equal (new Vector2 (9.81f, 0), Physics2D.gravity);
 
 		Play.Level (1, 1);
 		Play.Body.velocity = Vector2.zero;

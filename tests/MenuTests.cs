@@ -26,7 +26,7 @@ public class MenuTests {
 		Play.Fresh ();
 		Play.Run ("set ToggleMusic true", "MainMenu SetMusic", "set ToggleSound true", "MainMenu SetSound",
 			"set ToggleFps true", "MainMenu SetFPS", "set ToggleVsync true", "MainMenu VsyncSet",
-			"set SliderMusic 0.5", "MainMenu ChangeVolume true", "set SliderVolume 0.25", "MainMenu ChangeVolume false");
+			"set SliderMusic 0.5", "set SliderVolume 0.25");
 		Assert.False (Play.Get<AudioSource> ("Music").isPlaying);
 		Assert.Equal (0.5f, Play.Get<AudioSource> ("Music").volume);
 		Assert.Equal (30, Application.targetFrameRate);
@@ -36,6 +36,7 @@ public class MenuTests {
 		Assert.True (Play.Get<Toggle> ("ToggleMusic").isOn && Play.Get<Toggle> ("ToggleSound").isOn);
 		Assert.True (Play.Get<Toggle> ("ToggleFps").isOn && Play.Get<Toggle> ("ToggleVsync").isOn);
 		Assert.Equal (0.25f, Play.Get<Slider> ("SliderVolume").value);
+		Assert.Equal (0.5f, Play.Get<AudioSource> ("Music").volume);
 		Assert.False (Play.Get<AudioSource> ("Music").isPlaying);
 		Assert.Equal (30, Application.targetFrameRate);
 
@@ -53,7 +54,8 @@ public class MenuTests {
 	[Fact]
 	public void J3_LevelSelectListsOpenedLevelsAndOpensOne () {
 		Play.Fresh ();
-		Play.Run ("PanelDifficulty SetActive true", "MainMenu OpenLevelMenu 0");
+		Play.Run ("PanelDifficulty SetActive true", "click Easy", "click Medium");
+		Assert.Equal (0, Stats.difficulty);
 		Assert.True (Play.Get<Button> ("Easy").interactable);
 		Assert.False (Play.Get<Button> ("Medium").interactable);
 		Assert.Equal (new Color (0, 0, 0, 0.6f).a, Play.Get<Image> ("Hard").color.a);
@@ -61,9 +63,13 @@ public class MenuTests {
 		Assert.Equal ("No time", Play.Text ("TextTime"));
 		Assert.Equal ("0%", Play.Text ("TextProgress"));
 
+		PlayerPrefs.SetInt ("openedlevels_medium", 1);
+		Play.Run ("PanelDifficulty SetActive false", "PanelDifficulty SetActive true", "click Medium");
+		Assert.Equal (1, Stats.difficulty);
+		Assert.Equal (1, Play.Find ("LevelMenu").transform.childCount);
 		Play.Run ("MainMenu LoadLevelFromButton 1", "frames 2");
 		Assert.Equal ("level", SceneManager.current);
-		Assert.Equal ("Easy 1", Tiler.instance.levelname);
+		Assert.Equal ("Medium 1", Tiler.instance.levelname);
 	}
 
 	[Fact]

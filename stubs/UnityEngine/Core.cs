@@ -349,9 +349,13 @@ namespace UnityEngine {
 			SceneManagement.SceneManager.Process ();
 		}
 
-		/// <summary>A contact reported by the start program: trigger messages if either collider is a trigger, else collision messages.</summary>
+		/// <summary>A contact reported by the start program: trigger messages if either collider is a trigger, else collision messages;
+		/// none when an object's colliders are all disabled.</summary>
 		public static void Contact (GameObject a, GameObject b, string phase) {
-			Collider2D ca = a.GetComponent<Collider2D> (), cb = b.GetComponent<Collider2D> ();
+			Collider2D ca = Enabled (a), cb = Enabled (b);
+			if ((!ca && a.GetComponent<Collider2D> ()) || (!cb && b.GetComponent<Collider2D> ())) {
+				return;
+			}
 			if ((ca && ca.isTrigger) || (cb && cb.isTrigger)) {
 				Send (a, "OnTrigger" + phase + "2D", cb);
 				Send (b, "OnTrigger" + phase + "2D", ca);
@@ -359,6 +363,15 @@ namespace UnityEngine {
 				Send (a, "OnCollision" + phase + "2D", new Collision2D (b));
 				Send (b, "OnCollision" + phase + "2D", new Collision2D (a));
 			}
+		}
+
+		static Collider2D Enabled (GameObject g) {
+			foreach (Component c in g.components) {
+				if (c is Collider2D collider && collider.enabled) {
+					return collider;
+				}
+			}
+			return null;
 		}
 
 		static void Send (GameObject g, string method, object arg) {

@@ -46,7 +46,19 @@ namespace UnityEngine.UI {
 	}
 
 	public class Slider : Behaviour {
-		public float value;
+		float _value;
+		[NonSerialized] public Events.UnityEvent onValueChanged = new Events.UnityEvent ();
+
+		/// <summary>A change calls the onValueChanged handlers.</summary>
+		public float value {
+			get { return _value; }
+			set {
+				if (_value != value) {
+					_value = value;
+					onValueChanged.Invoke ();
+				}
+			}
+		}
 	}
 
 	public class Scrollbar : Behaviour {
