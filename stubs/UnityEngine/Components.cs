@@ -74,8 +74,8 @@ namespace UnityEngine {
 		public static RaycastHit2D Raycast (Vector2 origin, Vector2 direction) {
 			RaycastHit2D hit = new RaycastHit2D ();
 			foreach (GameObject g in Engine.objects) {
-				Collider2D c = g.GetComponent<Collider2D> ();
-				if (c && c.enabled && g.activeInHierarchy) {
+				Collider2D c = Engine.Enabled (g);
+				if (c && g.activeInHierarchy) {
 					Vector3 p = g.transform.position;
 					if (Math.Abs (origin.x - p.x) <= c.size.x / 2 && Math.Abs (origin.y - p.y) <= c.size.y / 2 && c.size.x > 0
 						&& (!hit.collider || p.z < hit.collider.transform.position.z)) {

@@ -365,7 +365,8 @@ namespace UnityEngine {
 			}
 		}
 
-		static Collider2D Enabled (GameObject g) {
+		/// <summary>The first enabled collider of an object (contacts and raycasts).</summary>
+		internal static Collider2D Enabled (GameObject g) {
 			foreach (Component c in g.components) {
 				if (c is Collider2D collider && collider.enabled) {
 					return collider;
