@@ -67,6 +67,8 @@ public class EditorTests {
 		Assert.True (Play.Shown ("Wheel/InteractSecond"));
 		Play.Run ("Tiler Interact true", "Tiler Interact false");
 		Assert.True (Play.Get<Animator> ("block_5|3").GetBool ("secondary"));
+		Play.Run ("mouse 5 -4 down 1", "mouse 5 -4 up 1", "mouse 3 -5 down", "frames 25", "mouse 3 -5 up", "Tiler RotateBlock false");
+		Assert.Same (Play.Get<Animator> ("block_5|3"), Play.Get<ButtonGame> ("block_5|1").anim);
 
 		Play.Run ("BoxButton(Clone) BoxSet 2");
 		Place (3, 0);
@@ -128,11 +130,13 @@ public class EditorTests {
 		Play.Run ("BoxButton(Clone) BoxSet 1");
 		Place (5, 0);
 		Place (5, 1);
-		Play.Run ("Tiler Undo false", "Tiler Undo false");
+		Play.Run ("Tiler Undo false");
 		Assert.Equal ("Ground", Tag (5, 0));
 		Assert.Equal ("Null", Tag (5, 1));
+		Play.Run ("Tiler Undo false");
+		Assert.Equal ("Null", Tag (5, 0));
 		Play.Run ("Tiler Undo true");
-		Assert.Equal ("Ground", Tag (5, 1));
+		Assert.Equal ("Ground", Tag (5, 0));
 
 		Play.Run ("Tiler ChangeMode", "frames 1");
 		Assert.False (Tiler.instance.isEditorMode);
@@ -143,7 +147,7 @@ public class EditorTests {
 		Assert.Equal (new Vector2 (0, -4), (Vector2)Play.Ball.transform.position);
 		Play.Run ("Tiler ChangeMode");
 		Assert.True (Tiler.instance.isEditorMode);
-		Assert.Equal ("Ground", Tag (5, 1));
+		Assert.Equal ("Ground", Tag (5, 0));
 		Assert.Empty (Engine.errors);
 	}
 

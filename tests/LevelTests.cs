@@ -40,7 +40,7 @@ public class LevelTests {
 
 		Play.Run ("UIControl InputJump true", "UIControl InputJump false");
 		Assert.Equal (0f, Play.Body.velocity.y);
-		Play.Run ("touch block_2|1/GroundChecker block_3|1", "UIControl InputJump true", "UIControl InputJump false");
+		Play.Run ("touch block_2|1/GroundChecker block_3|1", "stay block_2|1/GroundChecker block_2|2", "UIControl InputJump true", "UIControl InputJump false");
 		Assert.Equal (6f, Play.Body.velocity.y, 3);
 
 		Play.Body.velocity = Vector2.zero;
@@ -144,6 +144,14 @@ public class LevelTests {
 		Assert.NotNull (GameObject.Find ("CoinEffect(Clone)"));
 		Play.Run ("frames 30");
 		Assert.Null (GameObject.Find ("CoinEffect(Clone)"));
+
+		Play.Fresh ();
+		Play.Run ("MainMenu LoadEditor", "frames 2", "BoxButton(Clone) BoxSet 8", "mouse 1 -1 down", "mouse 1 -1 up", "mouse 1 -1 down", "frames 25", "mouse 1 -1 up", "Tiler Interact true",
+			"BoxButton(Clone) BoxSet 13", "mouse 2 -1 down", "mouse 2 -1 up", "BoxButton(Clone) BoxSet 2", "mouse 4 -3 down", "mouse 4 -3 up", "Tiler ChangeMode", "frames 1",
+			"touch block_1|1/Fan block_1|2", "frames 2", "leave block_1|1/Fan block_1|2");
+		Vector2 pushed = Play.Get<Rigidbody2D> ("block_1|2").velocity;
+		Play.Run ("frames 5");
+		Assert.Equal (pushed, Play.Get<Rigidbody2D> ("block_1|2").velocity);
 
 		Play.Level (2, 1);
 		Play.Run ("touch block_2|1 block_1|2", "frames 40");

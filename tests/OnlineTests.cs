@@ -42,6 +42,11 @@ public class OnlineTests : IDisposable {
 		Play.Run ("MainMenu UpdateOpenMenu", "frames 20");
 		Assert.Equal (3, Play.Find ("OpenLevelsList").transform.childCount);
 		Assert.True (Play.Get<MainMenuOpenLevel> ("ButtonFileName=far").isNeedToDownload);
+		File.Move (folder + "/Levels/far.lvl", folder + "/far.lvl");
+		Play.Run ("ButtonFileName=far OpenLvl", "frames 3");
+		Assert.Equal ("main", SceneManager.current);
+		Assert.False (File.Exists ("sdcard/TiledBall/online/far.lvl"));
+		File.Move (folder + "/far.lvl", folder + "/Levels/far.lvl");
 
 		Play.Run ("ButtonFileName=far OpenLvl", "frames 3");
 		Assert.Equal (File.ReadAllBytes (folder + "/Levels/far.lvl"), File.ReadAllBytes ("sdcard/TiledBall/online/far.lvl"));
@@ -81,6 +86,10 @@ public class OnlineTests : IDisposable {
 		File.WriteAllText (folder + "/Blacklist.txt", Environment.UserName + "\n");
 		Play.Run ("ButtonShare=shared SetSendFile", "frames 3", "ButtonSend SendFile", "ButtonOverwrite SendFileOverwrite", "frames 10");
 		Assert.Equal ("Access denied", Play.Text ("PanelInfo/Text"));
+		File.Move (folder + "/Levels/far.lvl", folder + "/far.lvl");
+		Play.Run ("Tiler DownloadFile far", "frames 3");
+		Assert.Equal (File.ReadAllBytes (folder + "/far.lvl"), File.ReadAllBytes ("sdcard/TiledBall/online/far.lvl"));
+		Assert.False (Play.Shown ("Inet"));
 		Assert.Empty (Engine.errors);
 	}
 }

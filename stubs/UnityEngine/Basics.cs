@@ -102,6 +102,7 @@ namespace UnityEngine {
 
 	public static class Mathf {
 		public static float Abs (float f) { return Math.Abs (f); }
+		public static int RoundToInt (float f) { return (int)Math.Round (f); }
 	}
 
 	public static class Random {

@@ -46,11 +46,7 @@ public static class Ads {
 	static void AddCoins () {
 		Stats.AddCoins (REWARD_COINS);
 		if (onRewardAdded != null) {
-			foreach (Action handler in onRewardAdded.GetInvocationList ()) {
-				if (!(handler.Target is UnityEngine.Object panel) || panel) {
-					handler ();
-				}
-			}
+			onRewardAdded ();
 		}
 	}
 

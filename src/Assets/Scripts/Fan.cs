@@ -85,7 +85,7 @@ public class Fan : MonoBehaviour {
 	}
 
 	void OnTriggerExit2D ( Collider2D c ) {
-		if (c.CompareTag ("Block") || c.CompareTag("Player")) {
+		if (c.CompareTag ("Block") || c.CompareTag("Player") || c.CompareTag("BigRock")) {
 			if (fbl && c.gameObject == fbl.gameObject) {
 				fbl = null;
 			}

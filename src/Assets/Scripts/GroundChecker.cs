@@ -26,8 +26,6 @@ public class GroundChecker : MonoBehaviour {
 	void OnTriggerStay2D ( Collider2D c ) {
 		if (c.gameObject.layer == layer_ground) {
 			isGrounded = true;
-		} else {
-			isGrounded = false;
 		}
 	}
 

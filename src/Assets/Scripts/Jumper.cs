@@ -40,7 +40,7 @@ public class Jumper : MonoBehaviour {
 
 		particles = GetComponent<ParticleSystem> ();
 
-		switch ((int)iangle) {
+		switch (Mathf.RoundToInt (iangle) % 360) {
 			case 0:
 				mx = 0;
 				my = 1;

@@ -49,6 +49,10 @@ public class MainMenuOpenLevel : MonoBehaviour {
 			do {
 			} while (!www.isDone);
 
+			if (www.error != null) {
+				yield break;
+			}
+
 			File.WriteAllBytes(filePath, www.bytes);
 
 			yield return new WaitForSeconds (0.01f);

@@ -60,6 +60,11 @@ public class SkinPanel : MonoBehaviour
         StartCoroutine(CheckAdsAvailable());
     }
 
+    void OnDestroy()
+    {
+        Ads.onRewardAdded -= ShowCoins;
+    }
+
     public void OnClickUse()
     {
         switch (action)

@@ -402,12 +402,12 @@ public class Tiler : MonoBehaviour
 						{
 							DestroyImmediate(cr2.gameObject);
 						}
+						Backup();
 						if (objects [brush1].CompareTag ("Player") && PlayerControl.instance && hit.collider.gameObject != PlayerControl.instance.gameObject) {
 							BlockChange (0, PlayerControl.instance.gameObject);
 						}
 						
 						BlockChange(brush1, hit.collider.gameObject);
-						Backup();
 						triggerAnimator = null;
 						triggrButton = null;
 					}
@@ -1070,11 +1070,12 @@ public class Tiler : MonoBehaviour
 							int newLength = bounds.GetLength(0)-1;
 							int[,] newBoundsArray = new int[newLength,4];
 							for(int jk = 0; jk<newBoundsArray.GetLength(0); jk++){
-								if(bounds[jk,0]!=0 || bounds[jk,1]!=0 || bounds[jk,2]!=0 || bounds[jk,3]!=0){
-									newBoundsArray[jk,0]=bounds[jk,0];
-									newBoundsArray[jk,1]=bounds[jk,1];
-									newBoundsArray[jk,2]=bounds[jk,2];
-									newBoundsArray[jk,3]=bounds[jk,3];
+								int src = jk < i ? jk : jk + 1;
+								if(bounds[src,0]!=0 || bounds[src,1]!=0 || bounds[src,2]!=0 || bounds[src,3]!=0){
+									newBoundsArray[jk,0]=bounds[src,0];
+									newBoundsArray[jk,1]=bounds[src,1];
+									newBoundsArray[jk,2]=bounds[src,2];
+									newBoundsArray[jk,3]=bounds[src,3];
 								}
 								}
 							bounds = new int[newLength,4];
@@ -1388,7 +1389,9 @@ public class Tiler : MonoBehaviour
 		yield return www;
 		while (www.isDone == false) {
 		}
-		File.WriteAllBytes (p, www.bytes);
+		if (www.error == null) {
+			File.WriteAllBytes (p, www.bytes);
+		}
 
 		yield return new WaitForSeconds (0.01f);
 		uic.inet.SetActive(false);

@@ -24,6 +24,10 @@ public class QuestionPanel : MonoBehaviour {
 		Ads.onRewardAdded += UpdPanel;
 	}
 
+	void OnDestroy() {
+		Ads.onRewardAdded -= UpdPanel;
+	}
+
 	void OnClickAds() {
 		Ads.ShowRewardedAd();
 	}
