@@ -46,7 +46,7 @@ public class Tiler : MonoBehaviour
 	public Transform obj1; // указывает на объект, который нужно связать
 	public TeleBox box1;
 	public TeleBox box2;
-	private Transform rot;
+	private Transform clickedBox;
 	public Transform cross; // HEX SP костыль для указания на блоки
 	private Transform cr1; // стартовый маркер, выводится после выбора первого блока.
 	private Transform cr2;
@@ -276,10 +276,10 @@ public class Tiler : MonoBehaviour
 
 					if (hit.transform.gameObject.GetComponent<TeleBox>() != null)
 					{
-						rot = hit.transform.gameObject.transform;
+						clickedBox = hit.transform;
 						if (box1 == null)
 						{
-							box1 = rot.gameObject.GetComponent<TeleBox>();
+							box1 = clickedBox.gameObject.GetComponent<TeleBox>();
 							Transform cros = Instantiate(cross);
 							if (cr1 != null)
 							{
@@ -296,9 +296,9 @@ public class Tiler : MonoBehaviour
 								cros2.name = "cross_marker";
 							}
 						}
-						else if (box1 != null && box1 != rot.gameObject.GetComponent<TeleBox>())
+						else if (box1 != null && box1 != clickedBox.gameObject.GetComponent<TeleBox>())
 						{
-							box2 = rot.gameObject.GetComponent<TeleBox>();
+							box2 = clickedBox.gameObject.GetComponent<TeleBox>();
 							box1.target = box2.transform;
 							box2.target = box1.transform;
 							int newLength = bounds.GetLength(0) + 1;
@@ -314,11 +314,10 @@ public class Tiler : MonoBehaviour
 							newBoundsArray[newLength - 1, 1] = box1.y;
 							newBoundsArray[newLength - 1, 2] = box2.x;
 							newBoundsArray[newLength - 1, 3] = box2.y;
-							bounds = new int[newLength, 4];
 							bounds = newBoundsArray;
 							box2 = null;
 							box1 = null;
-							rot = null;
+							clickedBox = null;
 							if (cr1 != null)
 							{
 								DestroyImmediate(cr1.gameObject);
@@ -375,7 +374,6 @@ public class Tiler : MonoBehaviour
 							newBoundsArray[newLength - 1, 1] = triggrButton.GetComponent<meshpos>().y;
 							newBoundsArray[newLength - 1, 2] = triggerAnimator.GetComponent<meshpos>().x;
 							newBoundsArray[newLength - 1, 3] = triggerAnimator.GetComponent<meshpos>().y;
-							bounds = new int[newLength, 4];
 							bounds = newBoundsArray;
 							triggerAnimator = null;
 							triggrButton = null;
@@ -391,7 +389,7 @@ public class Tiler : MonoBehaviour
 					}
 					else if (hit.transform.parent.gameObject == this.gameObject)
 					{
-						rot = null;
+						clickedBox = null;
 						box2 = null;
 						box1 = null;
 						if (cr1 != null)
@@ -411,7 +409,7 @@ public class Tiler : MonoBehaviour
 						triggerAnimator = null;
 						triggrButton = null;
 					}
-					rot = null;
+					clickedBox = null;
 				}
 				else
 				{
@@ -499,12 +497,9 @@ public class Tiler : MonoBehaviour
 			newColumns = parsed.GetLength(1);
 		}
 		mesh = new Transform[newRows, newColumns];
-		int[,] parsed_old = new int[parsed.GetLength(0), parsed.GetLength(1)];
-		int[,] rotation_old = new int[parsed.GetLength(0), parsed.GetLength(1)];
-		int[,] activity_old = new int[parsed.GetLength(0), parsed.GetLength(1)];
-		parsed_old = parsed;
-		rotation_old = rotation;
-		activity_old = activity;
+		int[,] parsed_old = parsed;
+		int[,] rotation_old = rotation;
+		int[,] activity_old = activity;
 
 		parsed = new int[newRows, newColumns];
 		rotation = new int[newRows, newColumns];
@@ -525,7 +520,7 @@ public class Tiler : MonoBehaviour
 			}
 		}
 
-		int varM = 0;
+		int tileId = 0;
 		Transform[] _env;
 		switch (uic.bg_id) {
 		case 0:
@@ -558,11 +553,11 @@ public class Tiler : MonoBehaviour
 
 			for (y = 0; y < newColumns; y++)
 			{
-				if (x < parsed.GetLength(0) && y < parsed.GetLength(1)) {varM = parsed [x, y];}else{varM = 0;}
-				if ( varM == 0 && !isEditorMode) {
+				if (x < parsed.GetLength(0) && y < parsed.GetLength(1)) {tileId = parsed [x, y];}else{tileId = 0;}
+				if ( tileId == 0 && !isEditorMode) {
 					if (x < newRows-1 && parsed [x + 1, y] != 0 && UnityEngine.Random.Range(0,100)>60) {
 						Transform tr = Instantiate (_env[UnityEngine.Random.Range(0,_env.Length)]);
-						tr.position = new Vector3(spriteSize*y,-spriteSize*x,objects[varM].position.z);
+						tr.position = new Vector3(spriteSize*y,-spriteSize*x,objects[tileId].position.z);
 						tr.eulerAngles = new Vector3 (0, 0, UnityEngine.Random.Range(0f,360f));
 						
 						_envList.Add (tr);
@@ -570,14 +565,14 @@ public class Tiler : MonoBehaviour
 				} else {
 					
 				
-					if (objects [varM].CompareTag ("Player") && ignorePlayer) {continue;}
-					Transform m = Instantiate(objects[varM]);
+					if (objects [tileId].CompareTag ("Player") && ignorePlayer) {continue;}
+					Transform m = Instantiate(objects[tileId]);
 					m.gameObject.name = "block_" + x + "|" + y;
 					if (m.gameObject.GetComponent<meshpos>() != null) {
 						m.gameObject.GetComponent<meshpos> ().x = x;
 						m.gameObject.GetComponent<meshpos> ().y = y;
 					}
-					m.position = new Vector3(spriteSize*y,-spriteSize*x,objects[varM].position.z);
+					m.position = new Vector3(spriteSize*y,-spriteSize*x,objects[tileId].position.z);
 					m.SetParent(this.transform);
 					m.localEulerAngles = new Vector3(0, 0, rotation[x, y]*90);
 					if (m.gameObject.GetComponent<TeleBox>() != null)
@@ -760,15 +755,15 @@ public class Tiler : MonoBehaviour
 
 			} else {bcount++;}
 		}
-		string[] info1 = new string[rows];
-		string[] info2 = new string[bcount];
+		string[] tileLines = new string[rows];
+		string[] linkLines = new string[bcount];
 		for (int a = 0; a < txts.Length; a++) {
 			if (a < rows) {
-				info1 [a] = txts [a];
+				tileLines [a] = txts [a];
 			} else if (a == rows) {
 				continue;
 			} else {
-				info2 [a - rows - 1] = txts [a];
+				linkLines [a - rows - 1] = txts [a];
 			}
 		}
 		
@@ -776,36 +771,36 @@ public class Tiler : MonoBehaviour
 
 		// Кладем из файла в информацию из принтов
 		int maxArrayForbuffer = 0;
-		for (int i = 0; i < info1.Length; i++)
+		for (int i = 0; i < tileLines.Length; i++)
 		{
-			if (maxArrayForbuffer < info1[i].Length)
-				maxArrayForbuffer = info1[i].Length;
+			if (maxArrayForbuffer < tileLines[i].Length)
+				maxArrayForbuffer = tileLines[i].Length;
 		}
 
-		int[,] f = new int[info1.Length, maxArrayForbuffer];
-		int[,] g = new int[info1.Length, maxArrayForbuffer];
-		int[,] h = new int[info1.Length, maxArrayForbuffer];
-		int tmp=0;
-		for (int i = 0; i < info1.Length; i++)
+		int[,] tiles = new int[tileLines.Length, maxArrayForbuffer];
+		int[,] rotations = new int[tileLines.Length, maxArrayForbuffer];
+		int[,] states = new int[tileLines.Length, maxArrayForbuffer];
+		int column=0;
+		for (int i = 0; i < tileLines.Length; i++)
 		{
 			string numbuffer="";
-			char[] chars = info1[i].ToCharArray ();
+			char[] chars = tileLines[i].ToCharArray ();
 			for (int j = 0; j < chars.Length; j++) {
 				switch (chars [j]) {
 				case 'r':
-					if(!int.TryParse(numbuffer, out f[i,tmp])){f[i,tmp] = 0;}
+					if(!int.TryParse(numbuffer, out tiles[i,column])){tiles[i,column] = 0;}
 					numbuffer="";
 					break;
 				case 'a':
-					if(!int.TryParse(numbuffer, out g[i,tmp])){g[i,tmp] = 0;}
+					if(!int.TryParse(numbuffer, out rotations[i,column])){rotations[i,column] = 0;}
 					numbuffer="";
 					break;
 				case '|':
-					if(!int.TryParse(numbuffer, out h[i,tmp])){h[i,tmp] = 0;}
-					tmp++;
-					if (tmp > newColumns)
+					if(!int.TryParse(numbuffer, out states[i,column])){states[i,column] = 0;}
+					column++;
+					if (column > newColumns)
 					{
-						newColumns = tmp;
+						newColumns = column;
 					}
 					numbuffer="";
 					break;
@@ -820,41 +815,41 @@ public class Tiler : MonoBehaviour
 					break;
 				}
 			}
-			tmp = 0;
+			column = 0;
 		}//Конец чтения файла уровня
 
-		parsed = new int[f.GetLength(0), newColumns];//Делаем числовой массив с проинициализированными значениями из файла. теперь это - ссылка файла.
-		rotation = new int[f.GetLength(0), newColumns];
-		activity = new int[f.GetLength(0), newColumns];
-		rows = f.GetLength(0);
+		parsed = new int[tiles.GetLength(0), newColumns];//Делаем числовой массив с проинициализированными значениями из файла. теперь это - ссылка файла.
+		rotation = new int[tiles.GetLength(0), newColumns];
+		activity = new int[tiles.GetLength(0), newColumns];
+		rows = tiles.GetLength(0);
 		columns = newColumns;
 		if(inpx!=null)inpx.text = columns.ToString();
 		if(inpy!=null)inpy.text = rows.ToString();
 
-		for (int i = 0; i < f.GetLength(0); i++)
+		for (int i = 0; i < tiles.GetLength(0); i++)
 		{
 			for (int j = 0; j < newColumns; j++)
 			{
-				parsed[i, j] = f[i, j];
-				rotation[i, j] = g[i, j];
-				activity[i, j] = h[i, j];
+				parsed[i, j] = tiles[i, j];
+				rotation[i, j] = rotations[i, j];
+				activity[i, j] = states[i, j];
 			}
 		}
 
-		bounds = new int[info2.Length, 4];
-		for (int i = 0; i < info2.Length; i++)
+		bounds = new int[linkLines.Length, 4];
+		for (int i = 0; i < linkLines.Length; i++)
 		{
 			string buffer = "";
-			char[] mchars=info2[i].ToCharArray();
-			int tchrs = 0;
+			char[] mchars=linkLines[i].ToCharArray();
+			int coordinate = 0;
 			if (mchars.Length > 0) {
 				for (int j = 0; j < mchars.Length; j++) {
 					switch (mchars[j]) {
 					case '.':
 						int c;
 						if(!int.TryParse(buffer, out c)){c = 0;}
-						bounds[i,tchrs]=c;
-						tchrs++;
+						bounds[i,coordinate]=c;
+						coordinate++;
 						buffer="";
 						break;
 					case 'b':
@@ -1078,7 +1073,6 @@ public class Tiler : MonoBehaviour
 									newBoundsArray[jk,3]=bounds[src,3];
 								}
 								}
-							bounds = new int[newLength,4];
 							bounds = newBoundsArray;
 						}
 					}
@@ -1104,16 +1098,15 @@ public class Tiler : MonoBehaviour
 				mesh [coords [0], coords [1]] = m;
 				parsed [coords [0], coords [1]] = id;
 				if (m.GetComponent<ButtonGame> ()) {
-					int thatsanombda = 0;
+					int state = 0;
 					Animator anim = m.GetComponent<Animator> ();
 					if (anim.GetBool ("on")) {
-						thatsanombda = 10;
+						state = 10;
 					}
 					if (anim.GetBool ("secondary")) {
-						thatsanombda++;
+						state++;
 					}
-					activity [coords [0], coords [1]] = thatsanombda;
-					thatsanombda = 0;
+					activity [coords [0], coords [1]] = state;
 				} else {
 					activity [coords [0], coords [1]] = 0;
 				}
@@ -1189,8 +1182,7 @@ public class Tiler : MonoBehaviour
 		{
 			for (int j = 0; j < parsed.GetLength(1); j++)
 			{
-				int thatsanombda = activity[i,j];
-				lns[i] = lns[i] + parsed[i, j] + "r" + rotation[i, j] + "a" + thatsanombda + "|";
+				lns[i] = lns[i] + parsed[i, j] + "r" + rotation[i, j] + "a" + activity[i, j] + "|";
 			}
 		}
 		lns[parsed.GetLength(0)] = "=====";
@@ -1218,8 +1210,7 @@ public class Tiler : MonoBehaviour
 		{
 			for (int j = 0; j < parsed.GetLength(1); j++)
 			{
-				int thatsanombda = activity[i,j];
-				lns[i] = lns[i] + parsed[i, j] + "r" + rotation[i, j] + "a" + thatsanombda + "|";
+				lns[i] = lns[i] + parsed[i, j] + "r" + rotation[i, j] + "a" + activity[i, j] + "|";
 			}
 		}
 		lns[parsed.GetLength(0)] = "=====";
@@ -1299,14 +1290,14 @@ public class Tiler : MonoBehaviour
 	/// </summary>
 	public void Interact(bool isPrimary)
 	{
-		var isOn = hit_transform.gameObject.GetComponent<Animator>();
+		var animator = hit_transform.gameObject.GetComponent<Animator>();
 		if (isPrimary)
 		{
-			isOn.SetBool("on", !isOn.GetBool("on"));
+			animator.SetBool("on", !animator.GetBool("on"));
 		}
 		else
 		{
-			isOn.SetBool("secondary", !isOn.GetBool("secondary"));
+			animator.SetBool("secondary", !animator.GetBool("secondary"));
 		}
 		GameObject g = hit_transform.gameObject;
 		string chars="";
@@ -1328,14 +1319,13 @@ public class Tiler : MonoBehaviour
 		if(int.TryParse(chars, out c)){y = c;}
 		chars = "";
 		int binaryOn = 0;
-		if (isOn.GetBool ("on")) {
+		if (animator.GetBool ("on")) {
 			binaryOn = 10;
 		}
-		if (isOn.GetBool ("secondary")) {
+		if (animator.GetBool ("secondary")) {
 			binaryOn++;
 		}
 		activity [x,y] = binaryOn;
-		binaryOn = 0;
 		if (hit_transform.gameObject.GetComponent<ButtonGame> ())
 		{
 			hit_transform.gameObject.GetComponent<ButtonGame>().Reload();
@@ -1588,8 +1578,7 @@ public class Tiler : MonoBehaviour
 		{
 			for (int j = 0; j < parsed.GetLength(1); j++)
 			{
-				int thatsanombda = activity[i, j];
-				lns[i] = lns[i] + parsed[i, j] + "r" + rotation[i, j] + "a" + thatsanombda + "|";
+				lns[i] = lns[i] + parsed[i, j] + "r" + rotation[i, j] + "a" + activity[i, j] + "|";
 			}
 		}
 		lns[parsed.GetLength(0)] = "=====";
