@@ -270,14 +270,14 @@ public class MainMenu : MonoBehaviour {
 
 		if (fls.Length > 0) {
 			for (int i = 0; i < fls.Length; i++) {
-				RectTransform rect = (RectTransform)Instantiate (buttonPrefab);
+				RectTransform rect = Instantiate (buttonPrefab);
 				rect.parent = panelOpen;
 				rect.localScale = Vector3.one;
 				string lvlname = string.Empty;
 				for (int j = 0; j < fls [i].Name.ToCharArray ().Length - 4; j++) {
 					lvlname += fls [i].Name.ToCharArray () [j];
 				}
-				rect.Find ("ButtonFileName").GetComponent<RectTransform> ().Find ("Text").GetComponent<Text> ().text = lvlname;
+				rect.Find ("ButtonFileName").Find ("Text").GetComponent<Text> ().text = lvlname;
 				MainMenuOpenLevel mmol = rect.Find ("ButtonFileName").GetComponent<MainMenuOpenLevel> ();
 				mmol.FILES_LOCAL = FILES_LOCAL;
 				mmol.FILES_NET = FILES_NET;
@@ -291,14 +291,14 @@ public class MainMenu : MonoBehaviour {
 
 		if (fls.Length > 0) {
 			for (int i = 0; i < fls.Length; i++) {
-				RectTransform rect = (RectTransform)Instantiate (buttonPrefab);
+				RectTransform rect = Instantiate (buttonPrefab);
 				rect.parent = panelOpen;
 				rect.localScale = Vector3.one;
 				string lvlname = string.Empty;
 				for (int j = 0; j < fls [i].Name.ToCharArray ().Length - 4; j++) {
 					lvlname += fls [i].Name.ToCharArray () [j];
 				}
-				rect.Find ("ButtonFileName").GetComponent<RectTransform> ().Find ("Text").GetComponent<Text> ().text = lvlname;
+				rect.Find ("ButtonFileName").Find ("Text").GetComponent<Text> ().text = lvlname;
 				MainMenuOpenLevel mmol = rect.Find ("ButtonFileName").GetComponent<MainMenuOpenLevel> ();
 				mmol.FILES_LOCAL = FILES_LOCAL;
 				mmol.FILES_NET = FILES_NET;
@@ -329,10 +329,10 @@ public class MainMenu : MonoBehaviour {
 			yield return new WaitForSeconds (0.01f);
 			if (match.Success) {
 				if (!File.Exists(Path.GetFullPath(".") + "/" + FILES_NET + "/" + match.Groups["name"] + ".lvl")) {
-					RectTransform rect = (RectTransform)Instantiate(buttonPrefab);
+					RectTransform rect = Instantiate(buttonPrefab);
 					rect.parent = panelOpen;
 					rect.localScale = Vector3.one;
-					rect.Find("ButtonFileName").GetComponent<RectTransform>().Find("Text").GetComponent<Text>().text = match.Groups["name"].ToString();
+					rect.Find("ButtonFileName").Find("Text").GetComponent<Text>().text = match.Groups["name"].ToString();
 					MainMenuOpenLevel mmol = rect.Find ("ButtonFileName").GetComponent<MainMenuOpenLevel> ();
 					mmol.FILES_LOCAL = FILES_LOCAL;
 					mmol.FILES_NET = FILES_NET;
@@ -344,19 +344,19 @@ public class MainMenu : MonoBehaviour {
 
 	}
 
-	public void OpenLevelMenu ( int dificulty ) {
+	public void OpenLevelMenu ( int difficulty ) {
 		
 		int childsfiles = panelLevelMenu.childCount;
 		for (int i = childsfiles - 1; i >= 0; i--) {
 			DestroyImmediate (panelLevelMenu.GetChild (i).gameObject);
 		}
 
-		Stats.difficulty = dificulty;
+		Stats.difficulty = difficulty;
 
 		int levelset;
 		int maxlvls;
 
-		switch (dificulty) {
+		switch (difficulty) {
 		case 0:
 			levelset = PlayerPrefsPlus.GetInt ("openedlevels_easy");
 			maxlvls = max_lvls_easy;
@@ -379,11 +379,11 @@ public class MainMenu : MonoBehaviour {
 
 		for (int i = 1; i <= levelset; i++) {
 			if (i <= maxlvls) {
-				RectTransform r = (RectTransform)Instantiate (buttonLevelMenuPrefab);
+				RectTransform r = Instantiate (buttonLevelMenuPrefab);
 				r.Find ("Text").GetComponent<Text> ().text = i.ToString ();
 				r.SetParent (panelLevelMenu);
 				r.localScale = Vector3.one;
-				progress = PlayerPrefsPlus.GetInt (dificulty.ToString () + "." + i.ToString (), 0);
+				progress = PlayerPrefsPlus.GetInt (difficulty.ToString () + "." + i.ToString (), 0);
 				Image im = r.Find ("ImageProgress").GetComponent<Image> ();
 				im.fillAmount = progress / 100f;
 				if (progress >= 100) {
@@ -394,7 +394,7 @@ public class MainMenu : MonoBehaviour {
 				Text t = im.transform.Find ("TextProgress").GetComponent<Text> ();
 				t.text = progress.ToString () + "%";
 				t = r.Find ("TextTime").GetComponent<Text> ();
-				float time = Stats.GetTimeStats (dificulty, i);
+				float time = Stats.GetTimeStats (difficulty, i);
 				if (time > 0) {
 					t.text = time.ToString ("#.##") + "s";
 				} else {

@@ -28,7 +28,7 @@ public class UIController : MonoBehaviour
 
     public CameraControl c;
 
-    bool tmpExitDialog;
+    bool isExitDialogShown;
 
     Transform[] objects;
 
@@ -440,7 +440,7 @@ public class UIController : MonoBehaviour
         }
 
         PlayerControl ball = PlayerControl.instance;
-        Transform obj = (Transform)Instantiate(objects[opos]);
+        Transform obj = Instantiate(objects[opos]);
         PlayerControl.instance = ball;
         obj.gameObject.name = "brush";
 
@@ -464,13 +464,13 @@ public class UIController : MonoBehaviour
             if (!Tiler.instance.objects[i].gameObject.CompareTag("Box") || !Tiler.instance.objects[i].gameObject.CompareTag("Coin"))
             {
 
-                RectTransform bt = (RectTransform)Instantiate(nullButton, scroll);
-                bt.GetComponent<RectTransform>().GetComponent<Image>().sprite = Tiler.instance.objects[i].GetComponent<SpriteRenderer>().sprite;
+                RectTransform bt = Instantiate(nullButton, scroll);
+                bt.GetComponent<Image>().sprite = Tiler.instance.objects[i].GetComponent<SpriteRenderer>().sprite;
                 bt.GetComponent<BrushButton>().index = i;
             }
         }
         boxButton.gameObject.SetActive(true);
-        RectTransform boxb = (RectTransform)Instantiate(boxButton);
+        RectTransform boxb = Instantiate(boxButton);
         boxb.SetParent(scroll);
         boxb.localScale = Vector3.one;
         boxButton.gameObject.SetActive(false);
@@ -499,7 +499,7 @@ public class UIController : MonoBehaviour
             for (int i = 0; i < dir.Length; i++)
             {
 
-                RectTransform bf = (RectTransform)Instantiate(buttonsOpenFile);
+                RectTransform bf = Instantiate(buttonsOpenFile);
                 bf.SetParent(filebuttons);
 
                 if (isOpenNetFldr)
@@ -514,7 +514,7 @@ public class UIController : MonoBehaviour
                     fname += dir[i].Name.ToCharArray()[j];
                 }
 
-                bf.Find("ButtonFileName").GetComponent<RectTransform>().Find("Text").GetComponent<Text>().text = fname;
+                bf.Find("ButtonFileName").Find("Text").GetComponent<Text>().text = fname;
             }
         }
     }
@@ -526,9 +526,9 @@ public class UIController : MonoBehaviour
 
     public void ExitDialog()
     {
-        tmpExitDialog = !tmpExitDialog;
+        isExitDialogShown = !isExitDialogShown;
 
-        if (tmpExitDialog)
+        if (isExitDialogShown)
         {
             _onlyGame.gameObject.SetActive(false);
             _onlyEditor.gameObject.SetActive(false);
@@ -538,7 +538,7 @@ public class UIController : MonoBehaviour
             UpdUI(c.isEditorMode);
         }
 
-        exitdialog.gameObject.SetActive(tmpExitDialog);
+        exitdialog.gameObject.SetActive(isExitDialogShown);
     }
 
     public void ExitApp()
@@ -658,7 +658,7 @@ public class UIController : MonoBehaviour
         StartCoroutine(DownloadFileList());
     }
 
-    IEnumerator w()
+    IEnumerator PrintServerFiles()
     {
         WWW www = new WWW("http://levels.example/TBall/Levels/");
         yield return www;
@@ -699,13 +699,12 @@ public class UIController : MonoBehaviour
             yield return new WaitForSeconds(0.01f);
             if (match.Success)//если файл найден
             {
-                RectTransform buttonservfile = (RectTransform)Instantiate(butonsDownloadLevels);
+                RectTransform buttonservfile = Instantiate(butonsDownloadLevels);
                 buttonservfile.SetParent(servfilebuttons);
                 buttonservfile.localScale = Vector3.one;
-                buttonservfile.Find("ButtonFileName").GetComponent<RectTransform>().Find("Text").GetComponent<Text>().text = match.Groups["name"].ToString();
+                buttonservfile.Find("ButtonFileName").Find("Text").GetComponent<Text>().text = match.Groups["name"].ToString();
 
-                string pth = string.Empty;
-                pth = Path.GetFullPath(".") + "/" + Tiler.instance.FILES_NET;
+                string pth = Path.GetFullPath(".") + "/" + Tiler.instance.FILES_NET;
 
                 if (File.Exists(pth + "/" + match.Groups["name"] + ".lvl"))
                 {
@@ -852,7 +851,7 @@ public class UIController : MonoBehaviour
                     _buffJumpDonate.fillAmount = 1f;
                     if (state)
                     {
-                        ConsumeBuff(_buffJumpDonate, 20);
+                        ConsumeBuff(_buffJumpDonate, BuffsBall.TIME_DOUBLE_JUMP);
                     }
                 }
                 else

@@ -11,7 +11,7 @@ public class UIOpenFile : MonoBehaviour {
 	}
 	
 	public void SetNameButton() {
-		Tiler.instance.OpenFile(transform.GetComponent<RectTransform>().Find("Text").GetComponent<Text>().text);
+		Tiler.instance.OpenFile(transform.Find("Text").GetComponent<Text>().text);
 		Tiler.instance.CleanBackups();
 		Tiler.instance.Parse();
 		Tiler.instance.Reload(false);
