@@ -3,14 +3,14 @@ using UnityEngine.UI;
 
 public class UIBoxBtn : MonoBehaviour {
 	
-	private bool x;
+	private bool isBoxSet;
 	
 	void Start () {
-		x = false;
+		isBoxSet = false;
 	}
 	
 	public void SetBox() {
-		x = !x;
+		isBoxSet = !isBoxSet;
 	}
 	
 	

@@ -10,13 +10,13 @@ public class Fan : MonoBehaviour {
 	meshpos msh;
 
 	Rigidbody2D prb;
-	Vector2 f;
+	Vector2 direction;
 
-	Rigidbody2D fbl;
+	Rigidbody2D pushed;
 
 	AudioSource aud;
 
-	int dths;
+	int deaths;
 
 	// Use this for initialization
 	void Start () {
@@ -43,16 +43,16 @@ public class Fan : MonoBehaviour {
 
 		switch (Tiler.instance.GetRotation (msh.x, msh.y)) {
 		case 0:
-			f = new Vector2 (1, 0);
+			direction = new Vector2 (1, 0);
 			break;
 		case 1:
-			f = new Vector2 (0, 1);
+			direction = new Vector2 (0, 1);
 			break;
 		case 2:
-			f = new Vector2 (-1, 0);
+			direction = new Vector2 (-1, 0);
 			break;
 		case 3:
-			f = new Vector2 (0, -1);
+			direction = new Vector2 (0, -1);
 			break;
 		default:
 			break;
@@ -62,32 +62,32 @@ public class Fan : MonoBehaviour {
 
 	void OnTriggerEnter2D ( Collider2D c ) {
 		if (c.CompareTag ("Block") || c.CompareTag("Player") || c.CompareTag("BigRock")) {
-			if (fbl) {
-				if (Vector2.Distance (c.transform.position, transform.position) < Vector2.Distance (fbl.transform.position, transform.position)) {
-					fbl = c.GetComponent<Rigidbody2D> ();
+			if (pushed) {
+				if (Vector2.Distance (c.transform.position, transform.position) < Vector2.Distance (pushed.transform.position, transform.position)) {
+					pushed = c.GetComponent<Rigidbody2D> ();
 				}
 			} else {
-				fbl = c.GetComponent<Rigidbody2D> ();
+				pushed = c.GetComponent<Rigidbody2D> ();
 			}
 		}
 	}
 
 	void OnTriggerStay2D ( Collider2D c ) {
 		if (c.CompareTag ("Block") || c.CompareTag("Player")) {
-			if (fbl) {
-				if (Vector2.Distance (c.transform.position, transform.position) < Vector2.Distance (fbl.transform.position, transform.position)) {
-					fbl = c.GetComponent<Rigidbody2D> ();
+			if (pushed) {
+				if (Vector2.Distance (c.transform.position, transform.position) < Vector2.Distance (pushed.transform.position, transform.position)) {
+					pushed = c.GetComponent<Rigidbody2D> ();
 				}
 			} else {
-				fbl = c.GetComponent<Rigidbody2D> ();
+				pushed = c.GetComponent<Rigidbody2D> ();
 			}
 		}
 	}
 
 	void OnTriggerExit2D ( Collider2D c ) {
 		if (c.CompareTag ("Block") || c.CompareTag("Player") || c.CompareTag("BigRock")) {
-			if (fbl && c.gameObject == fbl.gameObject) {
-				fbl = null;
+			if (pushed && c.gameObject == pushed.gameObject) {
+				pushed = null;
 			}
 		}
 	}
@@ -95,13 +95,13 @@ public class Fan : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-		if (fbl && anim.GetBool ("on")) {
+		if (pushed && anim.GetBool ("on")) {
 			if (PlayerControl.instance) {
-				if (PlayerControl.instance.deaths != dths && fbl) {
-					fbl = null;
-					dths = PlayerControl.instance.deaths;
+				if (PlayerControl.instance.deaths != deaths && pushed) {
+					pushed = null;
+					deaths = PlayerControl.instance.deaths;
 				} else {
-					fbl.AddForce (f * force);
+					pushed.AddForce (direction * force);
 				}
 			}
 		}

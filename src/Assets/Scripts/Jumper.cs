@@ -7,7 +7,7 @@ public class Jumper : MonoBehaviour {
 	int mx, my;
 	AudioSource snd;
 	public bool isSpeedUp;
-	Animator a;
+	Animator animator;
 	bool on;
 
 	ParticleSystem particles;
@@ -24,8 +24,8 @@ public class Jumper : MonoBehaviour {
 			snd.volume = PlayerPrefsPlus.GetFloat ("volume");
 		}
 
-		a = GetComponent<Animator> ();
-		if (!a) {
+		animator = GetComponent<Animator> ();
+		if (!animator) {
 			on = true;
 		}
 
@@ -64,8 +64,8 @@ public class Jumper : MonoBehaviour {
 	}
 
 	void OnTriggerEnter2D ( Collider2D c ) {
-		if (a) {
-			on = a.GetBool ("on");
+		if (animator) {
+			on = animator.GetBool ("on");
 		}
 
 		if (c.CompareTag("Player") || c.CompareTag("Block") || c.CompareTag("BigRock")) {

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Key : MonoBehaviour {
 
-	Tiler t;
+	Tiler tiler;
 	public AudioClip sound;
 	public AudioClip sound_opendoor;
 
@@ -14,7 +14,7 @@ public class Key : MonoBehaviour {
 
 	void Start () {
 		
-		t = GameObject.Find ("Tiler").GetComponent<Tiler> ();
+		tiler = GameObject.Find ("Tiler").GetComponent<Tiler> ();
 
 		Stats.keys++;
 
@@ -40,10 +40,10 @@ public class Key : MonoBehaviour {
 				}
 			}
 
-			if (Stats.keys <= 0 && t.endportal) {
-				t.endportal.GetComponent<Animator> ().SetBool ("on", true);
-				t.endportal.GetComponent<ParticleSystem> ().Play ();
-				t.endportal.Find ("ParticleKeys").GetComponent<ParticleSystem>().Stop();
+			if (Stats.keys <= 0 && tiler.endportal) {
+				tiler.endportal.GetComponent<Animator> ().SetBool ("on", true);
+				tiler.endportal.GetComponent<ParticleSystem> ().Play ();
+				tiler.endportal.Find ("ParticleKeys").GetComponent<ParticleSystem>().Stop();
 				snd.clip = sound_opendoor;
 			} else {
 				snd.clip = sound;

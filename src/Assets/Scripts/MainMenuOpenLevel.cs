@@ -62,16 +62,16 @@ public class MainMenuOpenLevel : MonoBehaviour {
 
 		} else {
 
-            string pckg;
+            string folder;
 
             if (isNet) {
-                pckg = FILES_NET;
+                folder = FILES_NET;
             } else {
-                pckg = FILES_LOCAL;
+                folder = FILES_LOCAL;
             }
 
 			filePath = Path.GetFullPath (".");
-			filePath += "/" + pckg;
+			filePath += "/" + folder;
 			filePath += "/" + lvlname + ".lvl";
 
 		}

@@ -8,7 +8,7 @@ public class fps : MonoBehaviour {
 
 	void Start () {
 		if (!PlayerPrefsPlus.GetBool ("set_fps")) {
-			gameObject.GetComponent<fps> ().enabled = false;
+			enabled = false;
 		}
 		he *= Screen.height;
 	}

@@ -9,7 +9,7 @@ public class TeleBox : MonoBehaviour
     public Vector2 grav;
     public Vector2 mov;
     public Vector2 face;
-    private TeleBox tar;
+    private TeleBox targetBox;
     private Color c;
 
     private Tiler tiler;
@@ -24,7 +24,7 @@ public class TeleBox : MonoBehaviour
         c = clr [Random.Range(0, 5)];
 
         if (target)
-            tar = target.gameObject.GetComponent<TeleBox> ();
+            targetBox = target.gameObject.GetComponent<TeleBox> ();
 
         tiler = GameObject.Find ("Tiler").GetComponent<Tiler>();
 
@@ -44,18 +44,18 @@ public class TeleBox : MonoBehaviour
             bool is_mov_equal = target.GetComponent<TeleBox>().mov.x == mov.x;
             bool is_coord_equal = target.GetComponent<TeleBox>().mov.y == mov.y;
 
-			bool is_grav_equal = ((grav.y == tar.grav.y || grav.y == tar.grav.x ) && grav.y != 0)
-                        || ((grav.x == tar.grav.x || grav.x == tar.grav.y ) && grav.x != 0);
+			bool is_grav_equal = ((grav.y == targetBox.grav.y || grav.y == targetBox.grav.x ) && grav.y != 0)
+                        || ((grav.x == targetBox.grav.x || grav.x == targetBox.grav.y ) && grav.x != 0);
 
             bool is_face_equal;
 
-			is_face_equal = ((face.x == tar.face.x || face.x == tar.face.y ) && face.x != 0)
-                        || ((face.y == tar.face.y || face.y == tar.face.x ) && face.y != 0);
+			is_face_equal = ((face.x == targetBox.face.x || face.x == targetBox.face.y ) && face.x != 0)
+                        || ((face.y == targetBox.face.y || face.y == targetBox.face.x ) && face.y != 0);
 
             bool is_gravity_equal = is_face_equal == is_grav_equal;
 
-			c.GetComponent<PlayerControl>().DoTeleport(target, tar.grav, tar.mov, is_mov_equal, is_coord_equal, is_gravity_equal);
-            c.GetComponent<PlayerControl>().ForceAdd(tar.face);
+			c.GetComponent<PlayerControl>().DoTeleport(target, targetBox.grav, targetBox.mov, is_mov_equal, is_coord_equal, is_gravity_equal);
+            c.GetComponent<PlayerControl>().ForceAdd(targetBox.face);
         }
         else if (c.CompareTag("Environement"))
         {
