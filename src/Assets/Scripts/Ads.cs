@@ -6,7 +6,7 @@ public static class Ads {
 
 	const string GAME_ID = "tiledball";
 	const string PLACEMENT_REWARDED = "rewardedVideo";
-	const int REWARD_COINS = 10;
+	public const int REWARD_COINS = 10;
 
 	public static event Action onRewardAdded;
 

@@ -33,7 +33,7 @@ public class QuestionPanel : MonoBehaviour {
 	}
 
 	void OnRewardAdded() {
-		Stats.AddCoins( 10 );
+		Stats.AddCoins( Ads.REWARD_COINS );
 		UpdPanel();
 	}
 
