@@ -18,7 +18,7 @@ public class EditorTests {
 	}
 
 	[Fact]
-	public void J15_ClicksPlaceEraseFillAndTheWheelActsOnATile () {
+	public void ClicksPlaceEraseFillAndTheWheelActsOnATile () {
 		Editor ();
 		Assert.True (Tiler.instance.isEditorMode);
 		Assert.True (Play.Shown ("OnlyEditor"));
@@ -90,7 +90,7 @@ public class EditorTests {
 	}
 
 	[Fact]
-	public void J16_SaveOpenDeleteUndoAndTestPlay () {
+	public void SaveOpenDeleteUndoAndTestPlay () {
 		Editor ();
 		Play.Run ("BoxButton(Clone) BoxSet 5");
 		Place (0, 1);

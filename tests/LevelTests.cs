@@ -6,7 +6,7 @@ using Xunit;
 public class LevelTests {
 
 	[Fact]
-	public void J8_ALevelIsBuiltWithItsHudAndTheCameraFollowsTheBall () {
+	public void ALevelIsBuiltWithItsHudAndTheCameraFollowsTheBall () {
 		Play.Level (0, 1);
 		Assert.Equal ("0/1", Play.Text ("TextKeys"));
 		Assert.Equal ("0/2", Play.Text ("OnlyGame/TextCoins"));
@@ -33,7 +33,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J9_TheBallRollsAndJumpsOnlyFromTheGroundOrWithDoubleJump () {
+	public void TheBallRollsAndJumpsOnlyFromTheGroundOrWithDoubleJump () {
 		Play.Level (0, 1);
 		Play.Run ("UIControl InputRight true", "UIControl InputRight false");
 		Assert.True (Play.Body.velocity.x > 0 && Play.Body.angularVelocity < 0);
@@ -58,7 +58,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J10_KeysOpenThePortalThatEndsTheLevelAndSavesStats () {
+	public void KeysOpenThePortalThatEndsTheLevelAndSavesStats () {
 		Play.Level (0, 1);
 		Play.Run ("touch block_2|1 block_2|6");
 		Assert.False (Play.Shown ("PanelEnd"));
@@ -87,7 +87,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J11_NextLevelGoesThroughTheDifficultiesToComplete () {
+	public void NextLevelGoesThroughTheDifficultiesToComplete () {
 		Play.Level (0, 2);
 		Play.Run ("touch block_2|1 block_2|6", "touch block_2|1 block_3|6");
 		Assert.Equal (1, PlayerPrefs.GetInt ("openedlevels_medium"));
@@ -107,7 +107,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J12_TilesPushTurnSwitchAndTeleport () {
+	public void TilesPushTurnSwitchAndTeleport () {
 		Play.Level (0, 2);
 		Play.Run ("touch block_2|1 block_3|4");
 		Assert.Equal (new Vector2 (0, 10), Play.Body.velocity);
@@ -162,7 +162,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J13_DeathRebuildsTheLevelUnlessShieldOrSaveAndBuffsAreBought () {
+	public void DeathRebuildsTheLevelUnlessShieldOrSaveAndBuffsAreBought () {
 		Play.Level (0, 1);
 		Play.Run ("touch block_2|1 block_2|2", "UIControl InputRight true");
 		Play.Ball.transform.position = new Vector3 (5, -2, 0);
@@ -199,7 +199,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void J14_PauseScaleHelpAndBackground () {
+	public void PauseScaleHelpAndBackground () {
 		Play.Level (0, 1);
 		Play.Run ("press Pause");
 		Assert.False (Play.Shown ("OnlyGame"));

@@ -7,7 +7,7 @@ using Xunit;
 public class MenuTests {
 
 	[Fact]
-	public void J1_StartLoadsTheMenuWithItsDefaults () {
+	public void StartLoadsTheMenuWithItsDefaults () {
 		Play.Fresh ();
 		Assert.Equal ("main", SceneManager.current);
 		Assert.Equal (1, PlayerPrefs.GetInt ("openedlevels_easy"));
@@ -22,7 +22,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J2_SettingsAreKeptAndAppliedOnTheNextStart () {
+	public void SettingsAreKeptAndAppliedOnTheNextStart () {
 		Play.Fresh ();
 		Play.Run ("set ToggleMusic true", "MainMenu SetMusic", "set ToggleSound true", "MainMenu SetSound",
 			"set ToggleFps true", "MainMenu SetFPS", "set ToggleVsync true", "MainMenu VsyncSet",
@@ -52,7 +52,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J3_LevelSelectListsOpenedLevelsAndOpensOne () {
+	public void LevelSelectListsOpenedLevelsAndOpensOne () {
 		Play.Fresh ();
 		Play.Run ("PanelDifficulty SetActive true", "click Easy", "click Medium");
 		Assert.Equal (0, Stats.difficulty);
@@ -73,7 +73,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J4_SkinsAreBoughtUsedAndLeadToTheDifficulties () {
+	public void SkinsAreBoughtUsedAndLeadToTheDifficulties () {
 		Play.Fresh ();
 		Play.Run ("MainMenu SetSkinPanel true", "PanelSkins AddCoinTest", "PanelSkins AddCoinTest", "click Skin1");
 		Assert.Equal ("Bouncer", Play.Text ("TextName"));
@@ -104,7 +104,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J5_AnAdGivesTenCoinsAndAShield () {
+	public void AnAdGivesTenCoinsAndAShield () {
 		Play.Fresh ();
 		Play.Run ("MainMenu SetSkinPanel true", "PanelSkins AddCoinTest", "click Skin1");
 		Assert.Equal ("Need more coins", Play.Text ("ButtonUse/Text"));
@@ -127,7 +127,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J7_LinksOpenTheirAddressAndExitQuits () {
+	public void LinksOpenTheirAddressAndExitQuits () {
 		Play.Fresh ();
 		string printed = Play.Out ("MainMenu OpenWebpage https://example.org/tiledball", "TryOtherGames TryOther", "TryOtherGames OpenSite");
 		Assert.Contains ("open url: https://example.org/tiledball", printed);
@@ -146,7 +146,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void J12_MenuDummyBallRunsFromTheTriggers () {
+	public void MenuDummyBallRunsFromTheTriggers () {
 		Play.Fresh ();
 		Rigidbody2D dummy = Play.Get<Rigidbody2D> ("PlayerDummy");
 		float vx = dummy.velocity.x;

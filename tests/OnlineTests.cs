@@ -37,7 +37,7 @@ public class OnlineTests : IDisposable {
 	}
 
 	[Fact]
-	public void J6_TheMenuListsLocalDownloadedAndServerLevelsAndPlaysThem () {
+	public void TheMenuListsLocalDownloadedAndServerLevelsAndPlaysThem () {
 		Pack ("sdcard/TiledBall/local/mine.lvl");
 		Play.Run ("MainMenu UpdateOpenMenu", "frames 20");
 		Assert.Equal (3, Play.Find ("OpenLevelsList").transform.childCount);
@@ -60,7 +60,7 @@ public class OnlineTests : IDisposable {
 	}
 
 	[Fact]
-	public void J17_ServerListDownloadShareOverwriteAndRefusals () {
+	public void ServerListDownloadShareOverwriteAndRefusals () {
 		Play.Run ("MainMenu LoadEditor", "frames 2", "UIControl ServerGetFiles", "frames 20");
 		Assert.Equal (2, Play.Find ("ServerFileList").transform.childCount);
 		Assert.True (Play.Get<Animator> ("ButtonFileName=far").GetBool ("isOnServer"));
