@@ -38,9 +38,7 @@ public class MainMenuOpenLevel : MonoBehaviour {
 
 			yield return new WaitForSeconds (0.01f);
 
-			string filename = lvlname;
-
-			string url = "http://levels.example/TBall/Levels/" + filename + ".lvl";
+			string url = "http://levels.example/TBall/Levels/" + lvlname + ".lvl";
 
 			WWW www = new WWW(url);
 

@@ -33,7 +33,7 @@ public class SkinParameters : MonoBehaviour {
 
     public PlayerControl.SkinSettings GetParams()
     {
-        PlayerControl.SkinSettings sp = new PlayerControl.SkinSettings()
+        return new PlayerControl.SkinSettings()
         {
             // movement
             forceLinear = forceLinear,
@@ -60,7 +60,5 @@ public class SkinParameters : MonoBehaviour {
             isDoubleJump = isDoubleJump,
             isShieldEnabled = isShieldEnabled
         };
-
-        return sp;
     }
 }

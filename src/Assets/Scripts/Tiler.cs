@@ -1592,13 +1592,13 @@ public class Tiler : MonoBehaviour
 	}
 	public void Undo(bool isRedo)
 	{
-		int prev_bounds;
+		int backupIndex;
 		if (!isRedo) {
-			prev_bounds = backupCounter-1;
+			backupIndex = backupCounter-1;
 		} else {
-			prev_bounds = backupCounter+1;
+			backupIndex = backupCounter+1;
 		}
-		if (File.Exists (Application.temporaryCachePath + "/backup" + prev_bounds)) {
+		if (File.Exists (Application.temporaryCachePath + "/backup" + backupIndex)) {
 			if (!isRedo) {
 				backupCounter--;
 

@@ -577,7 +577,6 @@ public class UIController : MonoBehaviour
 
     public void UpdWheel(GameObject g)
     {
-        wheel.position = new Vector3(g.transform.position.x, g.transform.position.y, 0f);
         wheeltarget = g.transform;
 
         wheel.position = new Vector3(wheeltarget.position.x, wheeltarget.position.y, tst);
