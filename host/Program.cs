@@ -45,7 +45,7 @@ public static class Game {
 	/// <summary>Runs one command, then one frame (n frames for "frames n").</summary>
 	public static void Run (string line) {
 		string[] w = line.Trim ().Split (' ', 2);
-		string rest = w.Length > 1 ? w [1] : "";
+		string rest = w.Length > 1 ? w [1].Trim () : "";
 		string[] args = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 		int frames = 1;
 		string scene = SceneManager.current;

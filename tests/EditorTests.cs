@@ -23,6 +23,7 @@ public class EditorTests {
 		Assert.True (Tiler.instance.isEditorMode);
 		Assert.True (Play.Shown ("OnlyEditor"));
 		Assert.False (Play.Shown ("OnlyGame"));
+		Assert.Equal (14, Play.Find ("Palette").transform.childCount);
 
 		Play.Run ("click NullButton(Clone)[1]");
 		Assert.Equal ("Ground", Tiler.instance.cbrush.sprite.name);
@@ -55,6 +56,11 @@ public class EditorTests {
 		Place (4, 5);
 		Place (4, 7);
 		Assert.Same (Play.Find ("block_4|7").transform, Play.Get<TeleBox> ("block_4|5").target);
+		Place (4, 3);
+		Play.Run ("mouse 3 -4 down", "frames 25", "mouse 3 -4 up", "Tiler DelBound", "UIControl WheelHide");
+		Play.Run ("BoxButton(Clone) BoxSet 1", "mouse -5 5 down", "frames 25", "mouse 3 -3 move", "frames 5", "mouse 3 -3 up");
+		Assert.Equal ("Null", Tag (3, 3));
+		Assert.Equal ("Box", Tag (4, 3));
 
 		Play.Run ("BoxButton(Clone) BoxSet 7");
 		Place (5, 1);
@@ -83,6 +89,10 @@ public class EditorTests {
 		Play.Run ("set InputX 5", "set InputY 4", "Tiler Reload false");
 		Assert.NotNull (GameObject.Find ("block_3|4"));
 		Assert.Null (GameObject.Find ("block_4|0"));
+		Play.Run ("set InputX ", "Tiler Reload false", "set  InputY 5");
+		Assert.NotNull (GameObject.Find ("block_3|4"));
+		Assert.Null (GameObject.Find ("block_3|5"));
+		Assert.Equal ("5", Tiler.instance.inpy.text);
 		Play.Run ("Tiler Clear");
 		Assert.Equal ("Null", Tag (5, 7));
 		Assert.Equal ("8", Tiler.instance.inpx.text);

@@ -134,8 +134,9 @@ public class MenuTests {
 		Assert.Contains ("open url: https://play.google.com/store/apps/developer?id=BelveLin", printed);
 		Assert.Contains ("open url: https://belvelin.com", printed);
 
-		Play.Run ("MainMenu LoadGame 1", "frames 2");
+		Play.Run ("MainMenu LoadGame 1", "frames 75");
 		Assert.Contains ("open url: https://play.google.com/store/apps/details?id=com.belvelin.fluffball", Play.Out ("UIControl OnClickRateUs"));
+		Play.Run ("frames 50");
 		Assert.Equal ("Thank you!", Play.Text ("PanelInfo/Text"));
 
 		SceneManager.LoadScene ("complete");

@@ -68,6 +68,9 @@ public class OnlineTests : IDisposable {
 		Play.Run ("Tiler DownloadFile far", "frames 3");
 		Assert.Equal (File.ReadAllBytes (folder + "/Levels/far.lvl"), File.ReadAllBytes ("sdcard/TiledBall/online/far.lvl"));
 
+		Play.Run ("set FileName far", "Tiler SaveTo", "ButtonShare=far SetSendFile", "frames 3", "ButtonSend SendFile", "frames 10");
+		Assert.True (Play.Shown ("PanelSendExist"));
+		Play.Run ("ButtonOverwrite Back");
 		string uploaded = folder + "/Upload/shared.lvl@" + Environment.UserName + "_id";
 		Play.Run ("set FileName shared", "Tiler SaveTo", "ButtonShare=shared SetSendFile", "frames 3", "ButtonSend SendFile", "frames 10");
 		Assert.Equal (File.ReadAllBytes ("sdcard/TiledBall/local/shared.lvl"), File.ReadAllBytes (uploaded));

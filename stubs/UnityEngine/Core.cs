@@ -191,12 +191,18 @@ namespace UnityEngine {
 			return Engine.StartRoutine (this, routine);
 		}
 
+		public void StopCoroutine (Coroutine routine) {
+			Engine.StopRoutine (routine);
+		}
+
 		public static void print (object message) {
 			Debug.Log (message);
 		}
 	}
 
-	public class Coroutine { }
+	public class Coroutine {
+		internal object routine;
+	}
 
 	public class Transform : Component {
 		[NonSerialized] internal Transform _parent;
@@ -391,7 +397,12 @@ namespace UnityEngine {
 			if (Step (r)) {
 				routines.Add (r);
 			}
-			return new Coroutine ();
+			return new Coroutine { routine = r };
+		}
+
+		internal static void StopRoutine (Coroutine c) {
+			((Routine)c.routine).owner = null;
+			routines.Remove ((Routine)c.routine);
 		}
 
 		static bool Step (Routine r) {

@@ -59,6 +59,7 @@ public class MainMenu : MonoBehaviour {
 	public Color colorProgressFull;
 
 	public RectTransform panelInfo;
+	Coroutine hideInfo;
 
 	public void UpdCoins ( ) {
 		textCoins.text = Stats.GetCoins ().ToString ();
@@ -462,7 +463,9 @@ public class MainMenu : MonoBehaviour {
 
 		t.color = color;
 
-		StartCoroutine (HidePanelInfo (time));
+		if (hideInfo != null)
+			StopCoroutine (hideInfo);
+		hideInfo = StartCoroutine (HidePanelInfo (time));
 
 		panelInfo.gameObject.SetActive (true);
 

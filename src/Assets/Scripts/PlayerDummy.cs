@@ -89,6 +89,7 @@ public class PlayerDummy : MonoBehaviour
                 timer += Time.deltaTime;
                 MoveTo();
                 yield return null;
+                timer += Time.deltaTime;
                 yield return null;
             }
             yield return null;

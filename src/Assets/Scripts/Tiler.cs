@@ -233,7 +233,7 @@ public class Tiler : MonoBehaviour
 		{
 			if (Time.time - pushtime > longclicktime) {
 
-				if (!uic.wheel.GetComponent<Animator> ().GetBool ("on") && brush1 != 5) {
+				if (!uic.wheel.GetComponent<Animator> ().GetBool ("on") && brush1 != 5 && hit.transform == hit_transform) {
 					hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
 
 					if(hit && hit.transform.parent==transform && hit_transform != null){
@@ -471,12 +471,12 @@ public class Tiler : MonoBehaviour
 		if (isEditorMode)
 		{
 			if(inpx != null){
-				newColumns=int.Parse (inpx.text);
+				newColumns=int.TryParse (inpx.text, out newColumns) ? newColumns : parsed.GetLength(1);
 			}else{
 				newColumns=columns;
 			}
 			if(inpy != null){
-				newRows=int.Parse (inpy.text);
+				newRows=int.TryParse (inpy.text, out newRows) ? newRows : parsed.GetLength(0);
 			}else{
 				newRows=rows;
 			}
@@ -1267,7 +1267,7 @@ public class Tiler : MonoBehaviour
 		}
 		if (hit_transform.gameObject.GetComponent<TeleBox>())
 		{
-			if (hit_transform.gameObject.GetComponent<TeleBox>().target.gameObject.GetComponent<TeleBox>())
+			if (hit_transform.gameObject.GetComponent<TeleBox>().target && hit_transform.gameObject.GetComponent<TeleBox>().target.gameObject.GetComponent<TeleBox>())
 			{
 				hit_transform.gameObject.GetComponent<TeleBox>().target.gameObject.GetComponent<TeleBox>().target = null;
 			}
@@ -1408,10 +1408,10 @@ public class Tiler : MonoBehaviour
 		yield return q;
 		var result = q.text;
 		MatchCollection matches = reg.Matches(result); 
-		if (matches.Count == 0) {
+		if (matches.Count == 0 && q.error != null) {
 			print("parse failed.");
-			uic.inet.SetActive(true); 
-			yield return false;
+			uic.inet.SetActive(false); 
+			yield break;
 		}
 		foreach (Match match in matches) {
 			if (!match.Success)continue; 
@@ -1529,7 +1529,7 @@ public class Tiler : MonoBehaviour
 				if (name + suffix == match.Groups ["name"].ToString ()) {
 					isFileToSendExists = true;
 					uic.inet.SetActive (false);
-					yield return true;
+					yield break;
 				}
 
 			}

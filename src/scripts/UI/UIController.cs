@@ -56,6 +56,7 @@ public class UIController : MonoBehaviour
 
     public RectTransform panelEnd;
     public RectTransform panelInfo;
+    Coroutine hideInfo;
     public RectTransform _onlyGame;
     public RectTransform _onlyEditor;
     public RectTransform _modeSwitch;
@@ -403,7 +404,9 @@ public class UIController : MonoBehaviour
         Text t = panelInfo.Find("Text").GetComponent<Text>();
         t.text = text;
         t.color = color;
-        StartCoroutine(HidePanelInfo(time));
+        if (hideInfo != null)
+            StopCoroutine(hideInfo);
+        hideInfo = StartCoroutine(HidePanelInfo(time));
         panelInfo.gameObject.SetActive(true);
         panelInfo.SetAsLastSibling();
 
@@ -461,7 +464,7 @@ public class UIController : MonoBehaviour
 
         for (int i = 0; i < Tiler.instance.objects.Length; i++)
         {
-            if (!Tiler.instance.objects[i].gameObject.CompareTag("Box") || !Tiler.instance.objects[i].gameObject.CompareTag("Coin"))
+            if (!Tiler.instance.objects[i].gameObject.CompareTag("Box") && !Tiler.instance.objects[i].gameObject.CompareTag("Coin"))
             {
 
                 RectTransform bt = Instantiate(nullButton, scroll);

@@ -21,7 +21,7 @@ public class TeleBox : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        c = clr [Random.Range(0, 5)];
+        c = clr [Random.Range(0, clr.Length)];
 
         if (target)
             targetBox = target.gameObject.GetComponent<TeleBox> ();
