@@ -402,7 +402,6 @@ namespace UnityEngine {
 
 		internal static void StopRoutine (Coroutine c) {
 			((Routine)c.routine).owner = null;
-			routines.Remove ((Routine)c.routine);
 		}
 
 		static bool Step (Routine r) {
